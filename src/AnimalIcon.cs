@@ -14,7 +14,7 @@ public class AnimalIcon : MonoBehaviour
     /// Without a loaded photo, species "CAT" gets the default cat and every other species gets the
     /// default dog. The real photo is swapped in when doneLoadingPhoto fires.
     /// </summary>
-    public void Init(Animal data, AnimalsLister _lister)
+    public void Init(Animal data, AnimalsLister _lister = null)
     {
         animalData = data;
         name.text = data.name;

@@ -55,7 +55,7 @@ public class CompteRenduManager : MonoBehaviour {
                     // with the system's default PDF viewer.
                     FileInfo fileInfo = new FileInfo(Application.persistentDataPath + "/prescription.pdf");
                     File.WriteAllBytes(fileInfo.FullName, response.Data);
-                    Process.Start(fileInfo.FullName);
+                    Process.Start(new ProcessStartInfo(fileInfo.FullName) { UseShellExecute = true });
                 }, InterfaceManager.Instance.ShowError
             );
         }
@@ -68,7 +68,7 @@ public class CompteRenduManager : MonoBehaviour {
                 delegate (ResponseHelper response) {
                     FileInfo fileInfo = new FileInfo(Application.persistentDataPath + "/report.pdf");
                     File.WriteAllBytes(fileInfo.FullName, response.Data);
-                    Process.Start(fileInfo.FullName);
+                    Process.Start(new ProcessStartInfo(fileInfo.FullName) { UseShellExecute = true });
                 }, InterfaceManager.Instance.ShowError
             );
         }
@@ -199,7 +199,7 @@ public class CompteRenduManager : MonoBehaviour {
         promise.Then(response => {
             FileInfo fileInfo = new FileInfo(Application.persistentDataPath + "/prescription.pdf");
             File.WriteAllBytes(fileInfo.FullName, response.Data);
-            Process.Start(fileInfo.FullName);
+            Process.Start(new ProcessStartInfo(fileInfo.FullName) { UseShellExecute = true });
         })
             .Catch(err => {
                 Debug.Log(err.Message);

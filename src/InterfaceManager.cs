@@ -124,7 +124,7 @@ public class InterfaceManager : MonoBehaviour
     /// Asking for the panel that is already current does nothing. The new panel sits behind the old
     /// one, and input is blocked until the old panel has faded and been destroyed.
     /// </summary>
-    public void ShowScreen(CustomPanel prefab, object payload, bool isReturn = false, float durationTime = 0.5f)
+    public void ShowScreen(CustomPanel prefab, object payload = null, bool isReturn = false, float durationTime = 0.5f)
     {
         if(currentPrefab == prefab) return;
         currentPrefab = prefab;

@@ -41,7 +41,7 @@ public class RDVCard : MonoBehaviour
                 string ownerPath = Application.persistentDataPath;
                 ownerPath += "/Compte-rendu " + consultationData.reference + ".pdf";
                 File.WriteAllBytes(ownerPath, report.Data);
-                System.Diagnostics.Process.Start(ownerPath);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(ownerPath) { UseShellExecute = true });
             }, 
             InterfaceManager.Instance.ShowError);
     }
@@ -57,7 +57,7 @@ public class RDVCard : MonoBehaviour
                 string ownerPath = Application.persistentDataPath;
                 ownerPath += "/Ordonnance " + consultationData.reference + ".pdf";
                 File.WriteAllBytes(ownerPath, report.Data);
-                System.Diagnostics.Process.Start(ownerPath);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(ownerPath) { UseShellExecute = true });
             },
             InterfaceManager.Instance.ShowError);
     }
