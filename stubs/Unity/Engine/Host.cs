@@ -104,7 +104,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// One frame: the clock moves on, then Starts, Updates, coroutines, Tick (tweens), the posted
+        /// One frame: the clock moves on, then Starts (also of what they make), Updates, coroutines, Tick (tweens), the posted
         /// callbacks (finished web requests), end-of-frame coroutines and last the destroys.
         /// </summary>
         public static void Frame(float deltaTime = 0.02f)
@@ -112,12 +112,7 @@ namespace UnityEngine
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
             Time.frameCount++;
-            foreach (MonoBehaviour b in behaviours.ToArray())
-            {
-                if (b.destroyed || !b.enabledState || b.started) continue;
-                b.started = true;
-                if (Call(b, "Start") is IEnumerator routine) b.StartCoroutine(routine);
-            }
+            RunStarts();
             foreach (MonoBehaviour b in behaviours.ToArray())
             {
                 if (!b.destroyed && b.enabledState && b.started) Call(b, "Update");
@@ -128,6 +123,21 @@ namespace UnityEngine
             ResumeCoroutines(true);
             foreach (Object o in destroyQueue.ToArray()) DestroyNow(o);
             destroyQueue.Clear();
+        }
+
+        /// <summary>Objects made by a Start get theirs in the same pass, before any Update.</summary>
+        static void RunStarts()
+        {
+            MonoBehaviour[] waiting;
+            while ((waiting = behaviours.Where(b => !b.destroyed && b.enabledState && !b.started).ToArray()).Length > 0)
+            {
+                foreach (MonoBehaviour b in waiting)
+                {
+                    if (b.destroyed || !b.enabledState || b.started) continue;
+                    b.started = true;
+                    if (Call(b, "Start") is IEnumerator routine) b.StartCoroutine(routine);
+                }
+            }
         }
 
         /// <summary>Runs frames until done() holds; false when the real-time timeout passed first.</summary>
