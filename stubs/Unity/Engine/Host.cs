@@ -62,9 +62,6 @@ namespace UnityEngine
         /// <summary>Every exception a callback threw into the frame loop, which logged it and went on.</summary>
         public static readonly List<Exception> Errors = new List<Exception>();
 
-        /// <summary>The log lines written since the last TakeLog.</summary>
-        static readonly List<string> log = new List<string>();
-
         /// <summary>
         /// Queues an action to run on the frame loop; safe from any thread. Stand-ins hand back what
         /// finished elsewhere (web requests, the call network) through it.
@@ -171,26 +168,6 @@ namespace UnityEngine
             posted.Clear();
             Tick = null;
             Errors.Clear();
-        }
-
-        public static List<string> TakeLog()
-        {
-            lock (log)
-            {
-                var lines = log.ToList();
-                log.Clear();
-                return lines;
-            }
-        }
-
-        internal static void Write(string line)
-        {
-            lock (log)
-            {
-                log.Add(line);
-                if (log.Count > 20000) log.RemoveRange(0, 10000);
-            }
-            if (Environment.GetEnvironmentVariable("UNITY_LOG_ECHO") == "1") Console.Error.WriteLine(line);
         }
 
         internal static void Register(GameObject go)

@@ -1,6 +1,6 @@
 // Stand-in for Unity's platform services: PlayerPrefs (a file under persistentDataPath, written on
 // each change), Application (paths from settings, the version the host sets, OpenURL through the
-// desktop's xdg-open), Resources (PNG files beside the program), Debug (the log) and Screen.
+// desktop's xdg-open), Resources (PNG files beside the program), Debug (to the console, with its level) and Screen.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -98,10 +98,10 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) => Host.Write("[Log] " + message);
-        public static void LogWarning(object message) => Host.Write("[Warning] " + message);
-        public static void LogError(object message) => Host.Write("[Error] " + message);
-        public static void LogException(Exception exception) => Host.Write("[Exception] " + exception);
+        public static void Log(object message) => Console.WriteLine("[Log] " + message);
+        public static void LogWarning(object message) => Console.WriteLine("[Warning] " + message);
+        public static void LogError(object message) => Console.WriteLine("[Error] " + message);
+        public static void LogException(Exception exception) => Console.WriteLine("[Exception] " + exception);
     }
 
     public enum ScreenOrientation
