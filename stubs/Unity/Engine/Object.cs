@@ -40,7 +40,6 @@ namespace UnityEngine
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             GameObject clone = CloneTree(source, map);
             clone.name = source.name + "(Clone)";
-            clone.transform.localScale = source.transform.localScale;
             if (parent != null) clone.transform.Attach(parent);
             else Host.Register(clone);
             foreach (var pair in map)
