@@ -192,7 +192,7 @@ public class CompteRenduManager : MonoBehaviour {
         json["data"]["consultation"].SetField("scheduldedAt", startDate.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss"));
         json["data"]["consultation"].SetField("reportRecommandations", reportRecommandations.Trim().Replace("\r", "").Replace("\n", "\\r\\n"));
         Debug.Log(json.ToString(true));
-        RequestHelper requestHelper = new RequestHelper { Uri = "https://reports.example/galravo/api/demo/prescription", BodyString = json.ToString(false) };
+        RequestHelper requestHelper = new RequestHelper { Uri = RequestsManager.ApiBase("https://reports.example/galravo/api/") + "demo/prescription", BodyString = json.ToString(false) };
 
         IPromise<ResponseHelper> promise = RestClient.Post(requestHelper);
 

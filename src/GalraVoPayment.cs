@@ -17,7 +17,7 @@ public class GalraVoPayment : MonoBehaviour
         webView = go.AddComponent<UniWebView>();
         webView.Frame = new Rect(0, 0, Screen.width, Screen.height);
         
-        RequestsManager.WebpageRequest($"https://www.api.vetconsult.example/api/consultations/{consultationID}/payment", webView,
+        RequestsManager.WebpageRequest(RequestsManager.ApiBase("https://www.api.vetconsult.example/api/") + $"consultations/{consultationID}/payment", webView,
             () =>
             {
                 InterfaceManager.Instance.ShowLoadingScreen(false);

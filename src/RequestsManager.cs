@@ -51,7 +51,15 @@ public static class RequestsManager
         }
     }
 
-    static string baseUrl = "https://api.vetconsult.example/api/";
+    /// <summary>
+    /// The setting GALRAVO_API_URL, when set, replaces the API base of the code's fixed URLs.
+    /// </summary>
+    public static string ApiBase(string codeBase)
+    {
+        return Environment.GetEnvironmentVariable("GALRAVO_API_URL") ?? codeBase;
+    }
+
+    static string baseUrl = ApiBase("https://api.vetconsult.example/api/");
 
     static void Request(RequestHelper requestHelper, bool requireAuth = true, Action<ResponseHelper> successCallback = null, Action<RequestException> errorCallback = null, bool showLoading = false)
     {
