@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using System.Linq;
+using GalraVoApi;
+using UnityEngine;
+
+/// <summary>
+/// What the tests share: a fresh API stand-in on loopback (on the one port RequestsManager was
+/// pointed at), fresh saved data, and the scene root the start builds.
+/// </summary>
+static class App
+{
+    static ApiServer api;
+    static int port;
+
+    /// <summary>Ends the previous test's work and scene, then starts the stand-in anew from its seed.</summary>
+    public static Store FreshStart()
+    {
+        Host.RunUntilIdle();
+        Host.Reset();
+        api?.Dispose();
+        api = ApiServer.Start(port);
+        port = new Uri(api.BaseUrl).Port;
+        Environment.SetEnvironmentVariable("GALRAVO_API_URL", api.BaseUrl);
+        string data = Path.Combine(Path.GetTempPath(), "galravo-tests", Guid.NewGuid().ToString());
+        Directory.CreateDirectory(data);
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", data);
+        Application.version = "1.0.0";
+        return api.Store;
+    }
+
+    /// <summary>Loads the scene root as the start does, and runs until its first screen is up.</summary>
+    public static InterfaceManager Load(bool isOwner, string panel)
+    {
+        Host.Reset();
+        InterfaceManager manager = Scene.Load(isOwner);
+        Show(manager, panel);
+        return manager;
+    }
+
+    /// <summary>Runs the frame loop until that panel alone is on screen and the requests are done.</summary>
+    public static void Show(InterfaceManager manager, string panel)
+    {
+        Host.RunUntil(() => Panels(manager) == panel + "(Clone)");
+        Host.RunUntilIdle();
+        Host.RunUntil(() => Panels(manager) == panel + "(Clone)");
+        Xunit.Assert.Equal(panel + "(Clone)", Panels(manager));
+        Xunit.Assert.Empty(Host.Errors);
+    }
+
+    public static string Panels(InterfaceManager manager) =>
+        string.Join(" + ", manager.panelsTransform.Cast<Transform>().Select(t => t.name));
+
+    public static void LogIn(InterfaceManager manager, string email, string password)
+    {
+        Connexion form = manager.GetComponentInChildren<Connexion>();
+        form.inputsKeys["email"].text = email;
+        form.inputsKeys["password"].text = password;
+        form.GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
+        Host.RunUntilIdle();
+    }
+
+    /// <summary>Starts the app, logs in through the first panel's form and runs until the true panel is up.</summary>
+    public static InterfaceManager LoggedIn(bool isOwner, string email, string password)
+    {
+        InterfaceManager manager = Load(isOwner, "FirstPanel");
+        LogIn(manager, email, password);
+        Show(manager, "TruePanel");
+        return manager;
+    }
+}
