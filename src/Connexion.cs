@@ -1,6 +1,6 @@
 /// <summary>
-/// The first panel's login form. Logs in as the app's role, loads the account with the user id of
-/// the answer (which saves that id), then shows the true panel as InterfaceManager does at start.
+/// The first panel's login form. Logs in as the app's role, then loads the account with the user
+/// id of the answer and shows the true panel, as InterfaceManager does at start for a saved id.
 /// </summary>
 public class Connexion : BaseRequestInterface
 {
@@ -15,23 +15,6 @@ public class Connexion : BaseRequestInterface
     void LoggedIn(JSONObject answer)
     {
         int id = int.Parse(JSONUtilities.GetCleanString(answer["data"]["id"]));
-        InterfaceManager manager = InterfaceManager.Instance;
-        if (manager.isOwner)
-        {
-            OwnerManager.Instance.LoadOwnerData(id, () =>
-            {
-                SuccessCallback();
-                manager.ShowScreen(manager.truePanel);
-            }, FailureCallback);
-        }
-        else
-        {
-            ClinicManager.Instance.LoadClinicData(id, () =>
-            {
-                SuccessCallback();
-                // As at start, the payload true tells the dashboard that the clinic has no vets.
-                manager.ShowScreen(manager.truePanel, ClinicManager.Instance.GetVets().Count != 0 ? null : (object)true);
-            }, FailureCallback);
-        }
+        InterfaceManager.Instance.ShowAccount(id, SuccessCallback, FailureCallback);
     }
 }

@@ -83,25 +83,46 @@ public class InterfaceManager : MonoBehaviour
         // A saved id skips the first panel. If loading fails, the first panel is shown instead.
         if (isOwner && PlayerPrefs.HasKey("ownerId"))
         {
-            OwnerManager.Instance.LoadOwnerData(
-                PlayerPrefs.GetInt("ownerId"), 
-                () => ShowScreen(truePanel, null), 
-                y => ShowScreen(firstPanel, null));
+            ShowAccount(PlayerPrefs.GetInt("ownerId"), null, y => ShowScreen(firstPanel, null));
         }
         else if (!isOwner && PlayerPrefs.HasKey("clinicId"))
         {
-            ClinicManager.Instance.LoadClinicData(PlayerPrefs.GetInt("clinicId"),
-                () =>
-                {
-                    // The payload true is sent only when the clinic has no vets.
-                    if (ClinicManager.Instance.GetVets().Count != 0) Instance.ShowScreen(truePanel, null);
-                    else Instance.ShowScreen(truePanel, true);
-                },
-                y => ShowScreen(firstPanel, null));
+            ShowAccount(PlayerPrefs.GetInt("clinicId"), null, y => ShowScreen(firstPanel, null));
         }
         else
         {
             ShowScreen(firstPanel, null);
+        }
+    }
+
+    /// <summary>
+    /// Loads the account with this id as the app's role (which saves the id), then runs
+    /// successCallback and shows the true panel. At start and after a login.
+    /// </summary>
+    public void ShowAccount(int id, Action successCallback, Action<RequestException> failureCallback)
+    {
+        if (isOwner)
+        {
+            OwnerManager.Instance.LoadOwnerData(
+                id, 
+                () =>
+                {
+                    successCallback?.Invoke();
+                    ShowScreen(truePanel, null);
+                },
+                failureCallback);
+        }
+        else
+        {
+            ClinicManager.Instance.LoadClinicData(id,
+                () =>
+                {
+                    successCallback?.Invoke();
+                    // The payload true is sent only when the clinic has no vets.
+                    if (ClinicManager.Instance.GetVets().Count != 0) Instance.ShowScreen(truePanel, null);
+                    else Instance.ShowScreen(truePanel, true);
+                },
+                failureCallback);
         }
     }
 
