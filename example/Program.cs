@@ -3,7 +3,6 @@
 // password are typed into the first panel's login form, as the keyboard would, once it is alone on screen.
 using System;
 using System.Threading;
-using TMPro;
 using UnityEngine;
 
 public static class Program
@@ -22,12 +21,9 @@ public static class Program
         while (true)
         {
             Host.Frame();
-            Connexion login = manager.GetComponentInChildren<Connexion>();
-            if (!typed && login != null && manager.panelsTransform.childCount == 1)
+            if (!typed && Scene.Panels(manager) == "FirstPanel(Clone)")
             {
-                login.inputsKeys["email"].text = args[1];
-                login.inputsKeys["password"].text = args[2];
-                login.GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
+                Scene.LogIn(manager, args[1], args[2]);
                 typed = true;
             }
             string screen = Scene.Describe(manager);

@@ -117,11 +117,23 @@ public static class Scene
         return Object.Instantiate(root).GetComponent<InterfaceManager>();
     }
 
-    /// <summary>The panels on screen (a new one sits behind the old until it has faded) and every active text, in order.</summary>
+    /// <summary>The panels on screen: a new one sits behind the old until it has faded.</summary>
+    public static string Panels(InterfaceManager manager) =>
+        string.Join(" + ", manager.panelsTransform.Cast<Transform>().Select(t => t.name));
+
+    /// <summary>Types an email and password into the first panel's login form, as the keyboard would, and submits it.</summary>
+    public static void LogIn(InterfaceManager manager, string email, string password)
+    {
+        Connexion form = manager.GetComponentInChildren<Connexion>();
+        form.inputsKeys["email"].text = email;
+        form.inputsKeys["password"].text = password;
+        form.GetComponentInChildren<Button>().onClick.Invoke();
+    }
+
+    /// <summary>The panels on screen and every active text, in order.</summary>
     public static string Describe(InterfaceManager manager)
     {
-        var screen = new StringBuilder("== ");
-        screen.Append(string.Join(" + ", manager.panelsTransform.Cast<Transform>().Select(t => t.name)));
+        var screen = new StringBuilder("== ").Append(Panels(manager));
         foreach (TMP_Text text in manager.GetComponentsInChildren<TMP_Text>().Where(t => t.text != ""))
             screen.Append("\n   ").Append(text.name).Append(": ").Append(text.text);
         return screen.ToString();

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using GalraVoApi;
 using UnityEngine;
 
@@ -41,22 +40,16 @@ static class App
     /// <summary>Runs the frame loop until that panel alone is on screen and the requests are done.</summary>
     public static void Show(InterfaceManager manager, string panel)
     {
-        Host.RunUntil(() => Panels(manager) == panel + "(Clone)");
+        Host.RunUntil(() => Scene.Panels(manager) == panel + "(Clone)");
         Host.RunUntilIdle();
-        Host.RunUntil(() => Panels(manager) == panel + "(Clone)");
-        Xunit.Assert.Equal(panel + "(Clone)", Panels(manager));
+        Host.RunUntil(() => Scene.Panels(manager) == panel + "(Clone)");
+        Xunit.Assert.Equal(panel + "(Clone)", Scene.Panels(manager));
         Xunit.Assert.Empty(Host.Errors);
     }
 
-    public static string Panels(InterfaceManager manager) =>
-        string.Join(" + ", manager.panelsTransform.Cast<Transform>().Select(t => t.name));
-
     public static void LogIn(InterfaceManager manager, string email, string password)
     {
-        Connexion form = manager.GetComponentInChildren<Connexion>();
-        form.inputsKeys["email"].text = email;
-        form.inputsKeys["password"].text = password;
-        form.GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
+        Scene.LogIn(manager, email, password);
         Host.RunUntilIdle();
     }
 

@@ -56,7 +56,7 @@ public class StartAndAccountTests
         Assert.True(manager.errorPanel.gameObject.activeSelf);
         Assert.Equal("HTTP/1.1 401 Unauthorized", manager.errorPanel.errorCode.text);
         Assert.Equal("\"Email ou mot de passe incorrect\"", manager.errorPanel.errorMessage.text);
-        Assert.Equal("FirstPanel(Clone)", App.Panels(manager));
+        Assert.Equal("FirstPanel(Clone)", Scene.Panels(manager));
         Assert.False(PlayerPrefs.HasKey("ownerId"));
     }
 
