@@ -12,6 +12,19 @@ static class App
     static ApiServer api;
     static int port;
 
+    static App()
+    {
+        string stubs = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../stubs"));
+        Environment.SetEnvironmentVariable("PATH", stubs + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+    }
+
+    /// <summary>What stubs/xdg-open was asked to open since the last FreshStart, one a line.</summary>
+    public static string[] Opened()
+    {
+        string log = Environment.GetEnvironmentVariable("XDG_OPEN_LOG");
+        return File.Exists(log) ? File.ReadAllLines(log) : new string[0];
+    }
+
     /// <summary>Ends the previous test's work and scene, then starts the stand-in anew from its seed.</summary>
     public static Store FreshStart()
     {
@@ -24,6 +37,7 @@ static class App
         string data = Path.Combine(Path.GetTempPath(), "galravo-tests", Guid.NewGuid().ToString());
         Directory.CreateDirectory(data);
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", data);
+        Environment.SetEnvironmentVariable("XDG_OPEN_LOG", Path.Combine(data, "opened.log"));
         Application.version = "1.0.0";
         return api.Store;
     }
