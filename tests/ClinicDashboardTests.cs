@@ -174,4 +174,55 @@ public class ClinicDashboardTests
         Assert.False(Named(menu, "Clients").GetComponent<Button>().interactable);
         Assert.Empty(Host.Errors);
     }
+
+    [Fact]
+    public void AssigningARequestSendsTheVetAndTheDayAndTimeWithTheirUtcOffsetAndMovesItToTheScheduledColumn()
+    {
+        Store store = App.FreshStart();
+        Environment.SetEnvironmentVariable("TZ", "Europe/Paris");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            InterfaceManager manager = Dashboard(Clinic, "motdepasse1");
+            Click(Cards(manager, "Requests").Single(c => c.consultationData.id == 100), "Assign");
+            AssignConsultation assign = manager.GetComponentInChildren<AssignConsultation>();
+            Assert.Equal(new[] { "Contact : Mme Martin", "Tél : +33-612345678" }, new[] { assign.contactNameTextObject.text, assign.contactPhoneTextObject.text });
+            assign.vets.value = assign.vets.options.FindIndex(o => o.text == "Hugo Bernard");
+            assign.calendar.DateTime = new DateTime(2027, 1, 20);
+            assign.hours.value = 9;
+            assign.minutes.value = 2;
+            Click(assign, "Valider");
+
+            Assert.Equal("2027-01-20T08:30:00+00:00", (string)store.Consultations[100]["scheduldedAt"]);
+            Assert.Equal(4, (int)store.Consultations[100]["vet"]);
+            Assert.False(assign.gameObject.activeSelf);
+            Assert.Equal("Hugo Bernard.", Cards(manager, "Scheduled").Single(c => c.consultationData.id == 100).vetTextObject.text);
+            Assert.Equal(new[] { 101 }, Cards(manager, "Requests").Select(c => c.consultationData.id));
+            Assert.Empty(Host.Errors);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", null);
+            TimeZoneInfo.ClearCachedData();
+        }
+    }
+
+    [Fact]
+    public void CancellingAScheduledConsultationAsksFirstAndClosingTheModalKeepsIt()
+    {
+        Store store = App.FreshStart();
+        InterfaceManager manager = Dashboard(Clinic, "motdepasse1");
+        Click(Cards(manager, "Scheduled").Single(c => c.consultationData.id == 103), "Cancel");
+        Assert.Equal("Confirmer l'annulation de la consultation ?", manager.genericPopUp.titleTextObject.text);
+        Click(manager.genericPopUp, "Cancel");
+        Assert.Null(store.Consultations[103]["canceledAt"]);
+        Assert.Contains(103, Cards(manager, "Scheduled").Select(c => c.consultationData.id));
+
+        Click(Cards(manager, "Scheduled").Single(c => c.consultationData.id == 103), "Cancel");
+        Click(manager.genericPopUp, "Valid");
+        Assert.NotNull(store.Consultations[103]["canceledAt"]);
+        Assert.DoesNotContain(103, Cards(manager, "Scheduled").Select(c => c.consultationData.id));
+        Assert.False(manager.genericPopUp.gameObject.activeSelf);
+        Assert.Empty(Host.Errors);
+    }
 }
