@@ -157,10 +157,10 @@ namespace UnityEngine
             return RunUntil(() => pending == 0 && posted.IsEmpty, timeoutSeconds, deltaTime);
         }
 
-        /// <summary>Destroys every scene object at once and clears the loop's queues, for a fresh start.</summary>
+        /// <summary>Destroys every scene object at once (also those an OnDestroy makes) and clears the loop's queues, for a fresh start.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in roots.ToArray()) DestroyNow(go);
+            while (roots.Any(go => !go.destroyed)) foreach (GameObject go in roots.ToArray()) DestroyNow(go);
             roots.Clear();
             behaviours.Clear();
             coroutines.Clear();
