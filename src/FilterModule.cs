@@ -29,16 +29,16 @@ public class FilterModule : MonoBehaviour
         string dateMin = "";
         string dateMax = "";
 
-        // The two calendars may be picked in either order; the later date always becomes
-        // finishedAtMax.
+        // The two calendars may be picked in either order; the later day, up to its last second,
+        // always becomes finishedAtMax.
         if (from.DateTime > to.DateTime)
         {
-            dateMax = "finishedAtMax=" + from.DateTime.ToString("yyyy-MM-ddTHH:mm:sszzz");
+            dateMax = "finishedAtMax=" + from.DateTime.AddDays(1).AddSeconds(-1).ToString("yyyy-MM-ddTHH:mm:sszzz");
             dateMin = "finishedAtMin=" + to.DateTime.ToString("yyyy-MM-ddTHH:mm:sszzz");
         }
         else
         {
-            dateMax = "finishedAtMax=" + to.DateTime.ToString("yyyy-MM-ddTHH:mm:sszzz");
+            dateMax = "finishedAtMax=" + to.DateTime.AddDays(1).AddSeconds(-1).ToString("yyyy-MM-ddTHH:mm:sszzz");
             dateMin = "finishedAtMin=" + from.DateTime.ToString("yyyy-MM-ddTHH:mm:sszzz");
         }
 

@@ -436,4 +436,24 @@ public class ClinicDashboardTests
         Click(tab, "Filtrer");
         Assert.Equal("Mr Leroy Marc +33-698765432 Max chien", Rows());
     }
+
+    [Fact]
+    public void HistoryShowsWhatFinishedBetweenTheTwoDaysForThePickedVetsOrAll()
+    {
+        var (store, _, tab) = Open("Historique");
+        FilterModule filter = tab.GetComponentInChildren<FilterModule>();
+        DateTime Day(int id) => DateTime.Parse((string)store.Consultations[id]["finishedAt"]).Date;
+        RDVCard[] Shown() => Named(tab, "Cards").GetComponentsInChildren<RDVCard>().OrderBy(c => c.consultationData.id).ToArray();
+        Assert.Equal(new[] { "Dr. Sophie Laurent", "Dr. Hugo Bernard", "Dr. Inès Petit" }, filter.selectInstances.Select(s => s.vetName.text));
+
+        (filter.from.DateTime, filter.to.DateTime) = (Day(107), Day(108));
+        Click(tab, "Filtrer");
+        Assert.Equal(new[] { 107, 108 }, Shown().Select(c => c.consultationData.id));
+        filter.selectInstances[2].OnPointerClick(null);
+        Click(tab, "Filtrer");
+        RDVCard card = Shown().Single();
+        Assert.Equal(108, card.consultationData.id);
+        Assert.Equal("12€.", card.priceTextObject.text);
+        Assert.True(card.refundGameObject.activeSelf && filter.selectInstances[2].tick.activeSelf);
+    }
 }
