@@ -1,0 +1,137 @@
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.UI.ProceduralImage;
+using Xunit;
+
+/// <summary>
+/// L1-L6: the live consultation, started from a scheduled consultation's card on the clinic's
+/// dashboard, with the owner's side of the call a second CallApp in the same room.
+/// </summary>
+public class LiveCallTests
+{
+    static GameObject Go(GameObject parent, string name, params System.Type[] types) =>
+        Host.Child(parent, name, new[] { typeof(RectTransform) }.Concat(types).ToArray());
+
+    static T Add<T>(GameObject parent, string name) where T : Component => Go(parent, name, typeof(T)).GetComponent<T>();
+
+    static TMP_Text Text(GameObject parent, string name) => Add<TextMeshProUGUI>(parent, name);
+
+    static GameObject Named(Component root, string name) =>
+        root.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
+
+    /// <summary>The dashboard's lister on the true panel, its cards with the animal icon and a start button.</summary>
+    static void Dashboard(InterfaceManager manager)
+    {
+        RDVCard card = Host.Prefab("RDVCard", typeof(RectTransform), typeof(RDVCard)).GetComponent<RDVCard>();
+        card.icon = Add<AnimalIcon>(card.gameObject, "Icon");
+        card.icon.name = Text(card.icon.gameObject, "Name");
+        card.icon.displayer = Add<ImageDisplayer>(card.icon.gameObject, "Photo");
+        card.icon.displayer.image = card.icon.displayer.gameObject.AddComponent<RawImage>();
+        card.ownerTextObject = Text(card.gameObject, "Owner");
+        Go(card.gameObject, "Start", typeof(Image), typeof(Button));
+        var lister = Add<ClinicConsultationLister>(manager.truePanel.gameObject, "Dashboard");
+        lister.futureRDVPrefab = lister.RDVrequestPrefab = card;
+        lister.futureRDVTransform = Go(lister.gameObject, "Scheduled").transform;
+        lister.RDVrequestTransform = Go(lister.gameObject, "Requests").transform;
+    }
+
+    /// <summary>One side's call screen: the call, both videos, the camera.</summary>
+    static CallApp Call(GameObject root, bool vet)
+    {
+        GameObject go = Go(root, "Call", typeof(GalraVoCallApp), typeof(CallAppUi), typeof(CameraGalraVo));
+        var app = go.GetComponent<GalraVoCallApp>();
+        app.ui = go.GetComponent<CallAppUi>();
+        app.ui.app = app;
+        app.ui.cameraGalraVo = go.GetComponent<CameraGalraVo>();
+        app.ui.uLocalVideoImage = Add<RawImage>(go, "Local");
+        app.ui.uRemoteVideoImage = Add<RawImage>(go, "Remote");
+        return app;
+    }
+
+    /// <summary>The clinic's live panel: patient fields, call, start and hang-up, and the report screen it opens.</summary>
+    static CustomPanel LivePanel()
+    {
+        GameObject panel = Host.Prefab("LivePanel", typeof(RectTransform), typeof(Image), typeof(CustomPanel), typeof(CallManager));
+        var live = panel.GetComponent<CallManager>();
+        live.app = Call(panel, true);
+        live.ui = live.app.ui;
+        foreach (var field in typeof(CallManager).GetFields().Where(f => f.FieldType == typeof(TMP_Text)))
+            field.SetValue(live, Text(panel, field.Name));
+        live.loader = Go(panel, "Loader", typeof(Image));
+        live.startButton = Go(panel, "Start", typeof(Image), typeof(Button)).GetComponent<Button>();
+        live.startButton.interactable = false;
+        live.startButton.onClick.AddListener(live.HideLoader);
+        var hangUp = Go(panel, "HangUp", typeof(Image), typeof(Button)).GetComponent<Button>();
+        hangUp.onClick.AddListener(live.HangUp);
+        hangUp.onClick.AddListener(live.SwitchToCompteRendu);
+        live.hangUpEvent = new UnityEngine.Events.UnityEvent();
+        live.hangUpEvent.AddListener(() => Named(Object.FindObjectOfType<CallManager>(), "Report").SetActive(true));
+        Go(panel, "Report", typeof(Image)).SetActive(false);
+        return panel.GetComponent<CustomPanel>();
+    }
+
+    /// <summary>Logs the clinic in, presses the start button of this consultation's card, runs until the live panel is up.</summary>
+    static CallManager Start(int id, out InterfaceManager manager)
+    {
+        manager = App.Load(false, "FirstPanel");
+        Dashboard(manager);
+        App.LogIn(manager, "clinique@vetconsult.example", "motdepasse1");
+        App.Show(manager, "TruePanel");
+        CustomPanel livePanel = LivePanel();
+        RDVCard card = manager.GetComponentsInChildren<RDVCard>().Single(c => c.consultationData.id == id);
+        // The start button's call with the live panel as its argument, as the inspector holds it.
+        card.GetComponentInChildren<Button>().onClick.AddListener(() => card.StartConsultation(livePanel));
+        card.GetComponentInChildren<Button>().onClick.Invoke();
+        App.Show(manager, "LivePanel");
+        return manager.GetComponentInChildren<CallManager>();
+    }
+
+    static CallApp OwnerSide(string room)
+    {
+        CallApp owner = Call(new GameObject("Owner", typeof(RectTransform)), false);
+        owner.ui.JoinButtonPressed(room);
+        return owner;
+    }
+
+    [Fact]
+    public void StartingFromTheCardConnectsJoinsTheOwnersRoomCallsAndHangsUpToTheReport()
+    {
+        var store = App.FreshStart();
+        CallManager live = Start(102, out InterfaceManager manager);
+        Assert.NotNull(store.Consultations[102]["startedAt"]);
+        Assert.Equal("Martin Claire 0612345678 Mimi Européen - Tigré Femelle 5 ans 4.2kg Oui",
+            string.Join(" ", new[] { live.clientLastname, live.clientFirstname, live.clientPhone, live.animalName, live.animalBreed, live.animalSex, live.animalAge, live.animalPoids, live.animalSterilized }.Select(t => t.text)));
+        Host.Frame(1);
+        Host.Frame();
+        Assert.False(live.startButton.interactable);
+        CallApp owner = OwnerSide("room-102");
+        bool ownerHungUp = false;
+        owner.callProperlyEnded += () => ownerHungUp = true;
+        Host.RunUntil(() => live.startButton.interactable);
+        Assert.True(live.startButton.interactable);
+
+        live.startButton.onClick.Invoke();
+        Host.RunUntilIdle();
+        Assert.False(live.loader.activeSelf);
+        Assert.True(owner.ui.uRemoteVideoImage.enabled);
+        Assert.NotNull(store.Consultations[102]["calledAt"]);
+        Assert.Null(store.Consultations[102]["hungUpAt"]);
+
+        Named(live, "HangUp").GetComponent<Button>().onClick.Invoke();
+        Host.RunUntilIdle();
+        Assert.NotNull(store.Consultations[102]["hungUpAt"]);
+        Assert.True(ownerHungUp);
+        Assert.True(Named(live, "Report").activeSelf);
+        Assert.Equal("LivePanel(Clone)", Scene.Panels(manager));
+
+        store = App.FreshStart();
+        string hungUpAt = store.Consultations[106]["hungUpAt"].ToString();
+        live = Start(106, out manager);
+        Assert.True(Named(live, "Report").activeSelf);
+        Assert.Null(live.app.ui.uLocalVideoImage.texture);
+        Assert.Equal(hungUpAt, store.Consultations[106]["hungUpAt"].ToString());
+        Assert.Empty(Host.Errors);
+    }
+}
