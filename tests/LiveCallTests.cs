@@ -21,14 +21,22 @@ public class LiveCallTests
     static GameObject Named(Component root, string name) =>
         root.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
 
-    /// <summary>The dashboard's lister on the true panel, its cards with the animal icon and a start button.</summary>
-    static void Dashboard(InterfaceManager manager)
+    /// <summary>A consultation's card with its animal icon.</summary>
+    static RDVCard Card(RDVCard card)
     {
-        RDVCard card = Host.Prefab("RDVCard", typeof(RectTransform), typeof(RDVCard)).GetComponent<RDVCard>();
         card.icon = Add<AnimalIcon>(card.gameObject, "Icon");
         card.icon.name = Text(card.icon.gameObject, "Name");
         card.icon.displayer = Add<ImageDisplayer>(card.icon.gameObject, "Photo");
         card.icon.displayer.image = card.icon.displayer.gameObject.AddComponent<RawImage>();
+        return card;
+    }
+
+    static RDVCard CardPrefab() => Card(Host.Prefab("RDVCard", typeof(RectTransform), typeof(RDVCard)).GetComponent<RDVCard>());
+
+    /// <summary>The dashboard's lister on the true panel, its cards with a start button.</summary>
+    static void Dashboard(InterfaceManager manager)
+    {
+        RDVCard card = CardPrefab();
         card.ownerTextObject = Text(card.gameObject, "Owner");
         Go(card.gameObject, "Start", typeof(Image), typeof(Button));
         var lister = Add<ClinicConsultationLister>(manager.truePanel.gameObject, "Dashboard");
@@ -88,11 +96,46 @@ public class LiveCallTests
         return manager.GetComponentInChildren<CallManager>();
     }
 
-    static CallApp OwnerSide(string room)
+    /// <summary>The other side of the call, joined to the consultation's room.</summary>
+    static CallApp Peer(string room)
     {
         CallApp owner = Call(new GameObject("Owner", typeof(RectTransform)), false);
         owner.ui.JoinButtonPressed(room);
         return owner;
+    }
+
+    [Fact]
+    public void OnTheOwnersSideAllowShowShowsTheVetsVideoAndHangUpBringsBackTheTruePanel()
+    {
+        var store = App.FreshStart();
+        InterfaceManager manager = App.Load(true, "FirstPanel");
+        GameObject home = manager.truePanel.gameObject;
+        var lister = Add<ConsultationLister>(home, "Upcoming");
+        lister.prefab = CardPrefab();
+        lister.nextConsult = Card(Add<RDVCard>(home, "Next"));
+        lister.startConsultButton = Go(home, "Join", typeof(Image), typeof(Button)).GetComponent<Button>();
+        App.LogIn(manager, "proprietaire@vetconsult.example", "motdepasse3");
+        App.Show(manager, "TruePanel");
+        CustomPanel livePanel = LivePanel();
+        lister = manager.GetComponentInChildren<ConsultationLister>();
+        Assert.Equal(105, lister.nextConsult.consultationData.id);
+        Assert.True(lister.startConsultButton.interactable);
+        lister.startConsultButton.onClick.AddListener(() => lister.nextConsult.StartConsultation(livePanel));
+        lister.startConsultButton.onClick.Invoke();
+        App.Show(manager, "LivePanel");
+        CallManager live = manager.GetComponentInChildren<CallManager>();
+        Host.Frame(1);
+        Host.Frame();
+        CallApp vet = Peer("room-105");
+        Host.RunUntilIdle();
+        Assert.False(live.ui.uRemoteVideoImage.enabled);
+
+        vet.Send("allowShow|");
+        Host.Frame();
+        Assert.True(live.ui.uRemoteVideoImage.enabled);
+        vet.Send("hangUp|");
+        App.Show(manager, "TruePanel");
+        Assert.Empty(Host.Errors);
     }
 
     [Fact]
@@ -106,7 +149,7 @@ public class LiveCallTests
         Host.Frame(1);
         Host.Frame();
         Assert.False(live.startButton.interactable);
-        CallApp owner = OwnerSide("room-102");
+        CallApp owner = Peer("room-102");
         bool ownerHungUp = false;
         owner.callProperlyEnded += () => ownerHungUp = true;
         Host.RunUntil(() => live.startButton.interactable);
