@@ -74,10 +74,41 @@ public class LiveCallTests
         var hangUp = Go(panel, "HangUp", typeof(Image), typeof(Button)).GetComponent<Button>();
         hangUp.onClick.AddListener(live.HangUp);
         hangUp.onClick.AddListener(live.SwitchToCompteRendu);
+        Roaster(panel, live.app);
         live.hangUpEvent = new UnityEngine.Events.UnityEvent();
         live.hangUpEvent.AddListener(() => Named(Object.FindObjectOfType<CallManager>(), "Report").SetActive(true));
         Go(panel, "Report", typeof(Image)).SetActive(false);
         return panel.GetComponent<CustomPanel>();
+    }
+
+    /// <summary>The screenshot taken of the remote video, the roaster of pictures with its editor, and the report that gathers them.</summary>
+    static void Roaster(GameObject panel, CallApp app)
+    {
+        TakenPicture picture = Host.Prefab("Picture", typeof(RectTransform), typeof(RawImage), typeof(TakenPicture)).GetComponent<TakenPicture>();
+        picture.rawImage = picture.GetComponent<RawImage>();
+        picture.contourImage = Add<ProceduralImage>(picture.gameObject, "Contour");
+        picture.tick = Go(picture.gameObject, "Tick", typeof(Image));
+        picture.tick.SetActive(false);
+        var roaster = Add<PicturesRoaster>(panel, "Roaster");
+        roaster.roasterTransform = roaster.transform;
+        roaster.picturePrefab = picture;
+        roaster.editor = Add<PictureEditor>(panel, "Editor");
+        roaster.editor.preview = Add<RawImage>(roaster.editor.gameObject, "Preview");
+        roaster.editor.annotationField = Add<TMP_InputField>(roaster.editor.gameObject, "Annotation");
+        roaster.editor.gameObject.SetActive(false);
+        app.screenshotTaker = app.ui.uRemoteVideoImage.gameObject.AddComponent<ScreenshotTaker>();
+        app.screenshotTaker.local = true;
+        app.screenshotTaker.callApp = app;
+        app.screenshotTaker.picturesRoaster = roaster;
+        var button = Add<ScreenshotButton>(panel, "Screenshot");
+        button.clickEvent = new UnityEngine.Events.UnityEvent();
+        button.clickEvent.AddListener(app.screenshotTaker.Screenshot);
+
+        var report = panel.AddComponent<CompteRenduManager>();
+        report.roaster = roaster.transform;
+        report.motifs = report.diasgnostics = report.CAT = Add<DisplayedList>(panel, "Entries");
+        report.examen = report.recommandations = Add<TMP_InputField>(panel, "Text");
+        report.namesCAT = report.videosCAT = new System.Collections.Generic.List<string>();
     }
 
     /// <summary>Logs the clinic in, presses the start button of this consultation's card, runs until the live panel is up.</summary>
@@ -135,6 +166,58 @@ public class LiveCallTests
         Assert.True(live.ui.uRemoteVideoImage.enabled);
         vet.Send("hangUp|");
         App.Show(manager, "TruePanel");
+        Assert.Empty(Host.Errors);
+    }
+
+    static Color32[] Pixels(params int[] red) => red.Select(r => new Color32((byte)r, 0, 0, 255)).ToArray();
+
+    [Fact]
+    public void TheRemoteScreenshotIsTurnedAndMirroredIntoTheRoasterAndOnlyTheTickedOneGoesToTheReportWithItsZone()
+    {
+        var store = App.FreshStart();
+        CallManager live = Start(102, out _);
+        Host.Frame(1);
+        CallApp owner = Peer("room-102");
+        owner.screenshotTaker = owner.ui.uLocalVideoImage.gameObject.AddComponent<ScreenshotTaker>();
+        owner.screenshotTaker.picturesRoaster = Add<PicturesRoaster>(owner.gameObject, "Roaster");
+        Host.RunUntilIdle();
+        live.startButton.onClick.Invoke();
+        // The owner's camera frame as the call shows it: 2 wide, 3 high.
+        var frame = new Texture2D(2, 3);
+        frame.SetPixels32(Pixels(0, 10, 20, 30, 40, 50));
+        live.ui.uRemoteVideoImage.texture = frame;
+        var click = new UnityEngine.EventSystems.PointerEventData(null);
+        var shoot = Named(live, "Screenshot").GetComponent<ScreenshotButton>();
+        shoot.OnPointerClick(click);
+        shoot.OnPointerClick(click);
+        Host.RunUntilIdle();
+        Assert.Equal(2, owner.screenshotTaker.picturesRoaster.GetPictures().Count);
+        TakenPicture[] pictures = Named(live, "Roaster").GetComponentsInChildren<TakenPicture>();
+        Assert.Equal(2, pictures.Length);
+        var shot = (Texture2D)pictures[1].rawImage.texture;
+        Assert.Equal((3, 2), (shot.width, shot.height));
+        Assert.Equal(Pixels(50, 30, 10, 40, 20, 0), shot.GetPixels32());
+
+        pictures[1].OnPointerClick(click);
+        var editor = Named(live, "Editor").GetComponent<PictureEditor>();
+        Assert.True(editor.gameObject.activeSelf);
+        Assert.Same(shot, editor.preview.texture);
+        editor.annotationField.text = "Plaie";
+        editor.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(10, 20) });
+        editor.OnPointerUp(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(30.4f, 40.6f) });
+        editor.Validate();
+        Assert.False(editor.gameObject.activeSelf);
+        Assert.True(pictures[1].tick.activeSelf);
+        Assert.False(pictures[0].tick.activeSelf);
+
+        Named(live, "HangUp").GetComponent<Button>().onClick.Invoke();
+        live.GetComponent<CompteRenduManager>().FinishCall();
+        Host.RunUntilIdle();
+        var examShot = store.Consultations[102]["report"]["examShots"].AsArray().Single();
+        Assert.Equal("Plaie 10 20 30 41", string.Join(" ", new[] { "annotation", "zoneX1", "zoneY1", "zoneX2", "zoneY2" }.Select(k => examShot[k].ToString())));
+        var sent = new Texture2D(1, 1);
+        sent.LoadImage(System.Convert.FromBase64String(examShot["data"].ToString()));
+        Assert.Equal(Pixels(50, 30, 10, 40, 20, 0), sent.GetPixels32());
         Assert.Empty(Host.Errors);
     }
 
