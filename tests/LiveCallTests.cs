@@ -1,6 +1,10 @@
+using System.Collections.Generic;
 using System.Linq;
+using Byn.Awrtc;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.UI.ProceduralImage;
 using Xunit;
@@ -46,7 +50,7 @@ public class LiveCallTests
     }
 
     /// <summary>One side's call screen: the call, both videos, the camera.</summary>
-    static CallApp Call(GameObject root, bool vet)
+    static CallApp Call(GameObject root)
     {
         GameObject go = Go(root, "Call", typeof(GalraVoCallApp), typeof(CallAppUi), typeof(CameraGalraVo));
         var app = go.GetComponent<GalraVoCallApp>();
@@ -63,7 +67,7 @@ public class LiveCallTests
     {
         GameObject panel = Host.Prefab("LivePanel", typeof(RectTransform), typeof(Image), typeof(CustomPanel), typeof(CallManager));
         var live = panel.GetComponent<CallManager>();
-        live.app = Call(panel, true);
+        live.app = Call(panel);
         live.ui = live.app.ui;
         foreach (var field in typeof(CallManager).GetFields().Where(f => f.FieldType == typeof(TMP_Text)))
             field.SetValue(live, Text(panel, field.Name));
@@ -75,7 +79,13 @@ public class LiveCallTests
         hangUp.onClick.AddListener(live.HangUp);
         hangUp.onClick.AddListener(live.SwitchToCompteRendu);
         Roaster(panel, live.app);
-        live.hangUpEvent = new UnityEngine.Events.UnityEvent();
+        Library(panel, live.app, true);
+        var pointer = Add<ButtonPointer>(panel, "Pointer");
+        pointer.text = Text(pointer.gameObject, "Label");
+        pointer.clickEvent = new UnityEvent();
+        pointer.clickEvent.AddListener(() => ((GalraVoCallApp)Object.FindObjectOfType<CallManager>().app).SendPointer(Vector2.zero));
+        Go(panel, "Switch", typeof(Button)).GetComponent<Button>().onClick.AddListener(live.ui.cameraGalraVo.NextCamera);
+        live.hangUpEvent = new UnityEvent();
         live.hangUpEvent.AddListener(() => Named(Object.FindObjectOfType<CallManager>(), "Report").SetActive(true));
         Go(panel, "Report", typeof(Image)).SetActive(false);
         return panel.GetComponent<CustomPanel>();
@@ -101,14 +111,48 @@ public class LiveCallTests
         app.screenshotTaker.callApp = app;
         app.screenshotTaker.picturesRoaster = roaster;
         var button = Add<ScreenshotButton>(panel, "Screenshot");
-        button.clickEvent = new UnityEngine.Events.UnityEvent();
+        button.clickEvent = new UnityEvent();
         button.clickEvent.AddListener(app.screenshotTaker.Screenshot);
 
         var report = panel.AddComponent<CompteRenduManager>();
         report.roaster = roaster.transform;
         report.motifs = report.diasgnostics = report.CAT = Add<DisplayedList>(panel, "Entries");
         report.examen = report.recommandations = Add<TMP_InputField>(panel, "Text");
-        report.namesCAT = report.videosCAT = new System.Collections.Generic.List<string>();
+        report.namesCAT = report.videosCAT = new List<string>();
+    }
+
+    static readonly VideoDataLibrary Videos = ScriptableObject.CreateInstance<VideoDataLibrary>();
+
+    /// <summary>The video library, hidden until asked for, with its thumbnails' prefab and the player beside it.</summary>
+    static VideoLibrary Library(GameObject root, CallApp app, bool local)
+    {
+        GameObject go = Go(root, "Library");
+        go.SetActive(false);
+        var library = go.AddComponent<VideoLibrary>();
+        VideoThumbnail thumbnail = Host.Prefab("Thumbnail", typeof(RectTransform), typeof(RawImage), typeof(VideoThumbnail)).GetComponent<VideoThumbnail>();
+        thumbnail.rawImage = thumbnail.GetComponent<RawImage>();
+        thumbnail.text = Text(thumbnail.gameObject, "Title");
+        thumbnail.contourImage = Add<ProceduralImage>(thumbnail.gameObject, "Contour");
+        thumbnail.obscur = Go(thumbnail.gameObject, "Obscur");
+        library.thumbnailPrefab = thumbnail;
+        library.videosObjectChien = Go(go, "Chien");
+        library.videosObjectChat = Go(go, "Chat");
+        library.videosTransformChien = library.videosObjectChien.transform;
+        library.videosTransformChat = library.videosObjectChat.transform;
+        library.buttonSelectorChien = Add<Button>(go, "SelectChien");
+        library.buttonSelectorChat = Add<Button>(go, "SelectChat");
+        library.button = Add<Button>(go, "Play");
+        library.button.onClick.AddListener(library.PlayCurrent);
+        library.videoPlayer = Add<UnityEngine.Video.VideoPlayer>(root, "Player");
+        library.videoPlayer.gameObject.SetActive(false);
+        library.libraryData = Videos;
+        Videos.library = new List<VideoData> {
+            new VideoData { title = "Otite", clipPath = "otite.mp4", isChien = true },
+            new VideoData { title = "Griffes", clipPath = "griffes.mp4" },
+            new VideoData { title = "Vaccins", clipPath = "vaccins.mp4", isChien = true } };
+        library.callApp = app;
+        library.local = local;
+        return app.videoLibrary = library;
     }
 
     /// <summary>Logs the clinic in, presses the start button of this consultation's card, runs until the live panel is up.</summary>
@@ -130,15 +174,55 @@ public class LiveCallTests
     /// <summary>The other side of the call, joined to the consultation's room.</summary>
     static CallApp Peer(string room)
     {
-        CallApp owner = Call(new GameObject("Owner", typeof(RectTransform)), false);
+        CallApp owner = Call(new GameObject("Owner", typeof(RectTransform)));
         owner.ui.JoinButtonPressed(room);
         return owner;
     }
 
     [Fact]
-    public void OnTheOwnersSideAllowShowShowsTheVetsVideoAndHangUpBringsBackTheTruePanel()
+    public void StartingFromTheCardConnectsJoinsTheOwnersRoomCallsAndHangsUpToTheReport()
     {
         var store = App.FreshStart();
+        CallManager live = Start(102, out InterfaceManager manager);
+        Assert.NotNull(store.Consultations[102]["startedAt"]);
+        Assert.Equal("Martin Claire 0612345678 Mimi Européen - Tigré Femelle 5 ans 4.2kg Oui",
+            string.Join(" ", new[] { live.clientLastname, live.clientFirstname, live.clientPhone, live.animalName, live.animalBreed, live.animalSex, live.animalAge, live.animalPoids, live.animalSterilized }.Select(t => t.text)));
+        Host.Frame(1);
+        Host.Frame();
+        Assert.False(live.startButton.interactable);
+        CallApp owner = Peer("room-102");
+        bool ownerHungUp = false;
+        owner.callProperlyEnded += () => ownerHungUp = true;
+        Host.RunUntil(() => live.startButton.interactable);
+        Assert.True(live.startButton.interactable);
+
+        live.startButton.onClick.Invoke();
+        Host.RunUntilIdle();
+        Assert.False(live.loader.activeSelf);
+        Assert.True(owner.ui.uRemoteVideoImage.enabled);
+        Assert.NotNull(store.Consultations[102]["calledAt"]);
+        Assert.Null(store.Consultations[102]["hungUpAt"]);
+
+        Named(live, "HangUp").GetComponent<Button>().onClick.Invoke();
+        Host.RunUntilIdle();
+        Assert.NotNull(store.Consultations[102]["hungUpAt"]);
+        Assert.True(ownerHungUp);
+        Assert.True(Named(live, "Report").activeSelf);
+        Assert.Equal("LivePanel(Clone)", Scene.Panels(manager));
+
+        store = App.FreshStart();
+        string hungUpAt = store.Consultations[106]["hungUpAt"].ToString();
+        live = Start(106, out manager);
+        Assert.True(Named(live, "Report").activeSelf);
+        Assert.Null(live.app.ui.uLocalVideoImage.texture);
+        Assert.Equal(hungUpAt, store.Consultations[106]["hungUpAt"].ToString());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void OnTheOwnersSideAllowShowShowsTheVetsVideoAndHangUpBringsBackTheTruePanel()
+    {
+        App.FreshStart();
         InterfaceManager manager = App.Load(true, "FirstPanel");
         GameObject home = manager.truePanel.gameObject;
         var lister = Add<ConsultationLister>(home, "Upcoming");
@@ -186,7 +270,7 @@ public class LiveCallTests
         var frame = new Texture2D(2, 3);
         frame.SetPixels32(Pixels(0, 10, 20, 30, 40, 50));
         live.ui.uRemoteVideoImage.texture = frame;
-        var click = new UnityEngine.EventSystems.PointerEventData(null);
+        var click = new PointerEventData(null);
         var shoot = Named(live, "Screenshot").GetComponent<ScreenshotButton>();
         shoot.OnPointerClick(click);
         shoot.OnPointerClick(click);
@@ -203,8 +287,8 @@ public class LiveCallTests
         Assert.True(editor.gameObject.activeSelf);
         Assert.Same(shot, editor.preview.texture);
         editor.annotationField.text = "Plaie";
-        editor.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(10, 20) });
-        editor.OnPointerUp(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(30.4f, 40.6f) });
+        editor.OnPointerDown(new PointerEventData(null) { position = new Vector2(10, 20) });
+        editor.OnPointerUp(new PointerEventData(null) { position = new Vector2(30.4f, 40.6f) });
         editor.Validate();
         Assert.False(editor.gameObject.activeSelf);
         Assert.True(pictures[1].tick.activeSelf);
@@ -222,42 +306,66 @@ public class LiveCallTests
     }
 
     [Fact]
-    public void StartingFromTheCardConnectsJoinsTheOwnersRoomCallsAndHangsUpToTheReport()
+    public void ThePointerButtonTogglesOnAndOffAndSendsPointerEachTime()
     {
-        var store = App.FreshStart();
-        CallManager live = Start(102, out InterfaceManager manager);
-        Assert.NotNull(store.Consultations[102]["startedAt"]);
-        Assert.Equal("Martin Claire 0612345678 Mimi Européen - Tigré Femelle 5 ans 4.2kg Oui",
-            string.Join(" ", new[] { live.clientLastname, live.clientFirstname, live.clientPhone, live.animalName, live.animalBreed, live.animalSex, live.animalAge, live.animalPoids, live.animalSterilized }.Select(t => t.text)));
+        App.FreshStart();
+        CallManager live = Start(102, out _);
+        var sent = new List<string>();
+        using ICall owner = Byn.Awrtc.Unity.UnityCallFactory.Instance.Create();
+        owner.CallEvent += (sender, e) => sent.Add((e as MessageEventArgs)?.Content);
+        owner.Join("room-102");
+        Host.Frame(1);
+        Host.RunUntilIdle();
+        var pointer = Named(live, "Pointer").GetComponent<ButtonPointer>();
+        pointer.OnPointerClick(null);
+        Assert.Equal("<b>Pointeur : <color=red>ON</color></b>", pointer.text.text);
+        pointer.OnPointerClick(null);
+        Assert.Equal("Pointeur : OFF", pointer.text.text);
+        Host.Frame();
+        Assert.Equal(new[] { null, "pointer|test", "pointer|test" }, sent);
+    }
+
+    [Fact]
+    public void TheCatsLibraryPlaysTheChosenVideoOnBothSidesUntilItEnds()
+    {
+        App.FreshStart();
+        CallManager live = Start(102, out _);
+        Host.Frame(1);
+        CallApp owner = Peer("room-102");
+        VideoLibrary peerLibrary = Library(owner.gameObject, owner, false);
+        Host.RunUntilIdle();
+        var library = Named(live, "Library").GetComponent<VideoLibrary>();
+        library.ToggleVideoLibrary();
+        Assert.Equal(new[] { "Otite", "Vaccins" }, library.videosTransformChien.GetComponentsInChildren<VideoThumbnail>(true).Select(t => t.text.text));
+        Assert.True(library.videosObjectChat.activeSelf && !library.videosObjectChien.activeSelf && !library.buttonSelectorChat.interactable);
+
+        library.videosTransformChat.GetComponentInChildren<VideoThumbnail>().OnPointerClick(null);
+        Assert.True(library.button.interactable);
+        library.button.onClick.Invoke();
+        Host.Frame();
+        Assert.False(library.gameObject.activeSelf);
+        Assert.Equal("http://videos.vetconsult.example/chat/griffes.mp4", library.videoPlayer.url);
+        Assert.Equal(library.videoPlayer.url, peerLibrary.videoPlayer.url);
+        Assert.True(library.videoPlayer.isPlaying && peerLibrary.videoPlayer.gameObject.activeSelf);
+        Host.Frame(10);
+        Assert.False(library.videoPlayer.gameObject.activeSelf || peerLibrary.videoPlayer.gameObject.activeSelf);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void SwitchingTheCameraCyclesThroughTheDevicesAndWrapsToTheFirst()
+    {
+        App.FreshStart();
+        CallManager live = Start(102, out _);
         Host.Frame(1);
         Host.Frame();
-        Assert.False(live.startButton.interactable);
-        CallApp owner = Peer("room-102");
-        bool ownerHungUp = false;
-        owner.callProperlyEnded += () => ownerHungUp = true;
-        Host.RunUntil(() => live.startButton.interactable);
-        Assert.True(live.startButton.interactable);
-
-        live.startButton.onClick.Invoke();
-        Host.RunUntilIdle();
-        Assert.False(live.loader.activeSelf);
-        Assert.True(owner.ui.uRemoteVideoImage.enabled);
-        Assert.NotNull(store.Consultations[102]["calledAt"]);
-        Assert.Null(store.Consultations[102]["hungUpAt"]);
-
-        Named(live, "HangUp").GetComponent<Button>().onClick.Invoke();
-        Host.RunUntilIdle();
-        Assert.NotNull(store.Consultations[102]["hungUpAt"]);
-        Assert.True(ownerHungUp);
-        Assert.True(Named(live, "Report").activeSelf);
-        Assert.Equal("LivePanel(Clone)", Scene.Panels(manager));
-
-        store = App.FreshStart();
-        string hungUpAt = store.Consultations[106]["hungUpAt"].ToString();
-        live = Start(106, out manager);
-        Assert.True(Named(live, "Report").activeSelf);
-        Assert.Null(live.app.ui.uLocalVideoImage.texture);
-        Assert.Equal(hungUpAt, store.Consultations[106]["hungUpAt"].ToString());
-        Assert.Empty(Host.Errors);
+        var camera = (WebCamTexture)live.ui.uLocalVideoImage.texture;
+        var names = new List<string> { camera.deviceName };
+        for (int i = 0; i < 2; i++)
+        {
+            Named(live, "Switch").GetComponent<Button>().onClick.Invoke();
+            names.Add(camera.deviceName + camera.isPlaying);
+        }
+        Assert.Equal(new[] { "Front", "BackTrue", "FrontTrue" }, names);
     }
 }
