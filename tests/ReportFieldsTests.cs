@@ -3,13 +3,15 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using UnityEngine.UI.ProceduralImage;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
 /// L7: the report's fields with suggestions (Autocomplete, AutoCompleteEntry, CategoryEntry,
-/// DisplayedList, SelectedEntry), built as the scene holds them and run on the frame loop.
+/// DisplayedList, SelectedEntry), its care actions (CATManager, CATentry) and their saver
+/// (CompteRenduSaver), built as the scene holds them and run on the frame loop.
 /// </summary>
 public class ReportFieldsTests
 {
@@ -98,6 +100,70 @@ public class ReportFieldsTests
         Assert.Equal(new[] { "Boiterie : postérieure", "Fièvre" }, list.entries.Select(e => e.label));
         Assert.Equal(2, list.expandedList.GetComponentsInChildren<SelectedEntry>().Length);
         Assert.True(list.expandedList.activeSelf);
+        Assert.Empty(Host.Errors);
+    }
+
+    /// <summary>The report's texts, care actions (a dropdown, rows with a remove button) and pictures, with their saver.</summary>
+    static CompteRenduSaver ReportPrefab(bool loadOnAwake)
+    {
+        GameObject row = Host.Prefab("Action", typeof(RectTransform), typeof(CATentry));
+        var action = row.GetComponent<CATentry>();
+        action.text = Child<TextMeshProUGUI>(row, "Text");
+        Child<Button>(row, "Remove").onClick.AddListener(action.RequestDelete);
+
+        GameObject picture = Host.Prefab("Picture", typeof(RectTransform), typeof(TakenPicture));
+        var taken = picture.GetComponent<TakenPicture>();
+        taken.rawImage = Child<RawImage>(picture, "Image");
+        taken.contourImage = Child<ProceduralImage>(picture, "Contour");
+        taken.tick = Host.Child(picture, "Tick", typeof(RectTransform));
+
+        GameObject report = Host.Prefab("Report", typeof(RectTransform), typeof(CompteRenduSaver), typeof(CATManager), typeof(PicturesRoaster));
+        var saver = report.GetComponent<CompteRenduSaver>();
+        saver.loadOnAwake = loadOnAwake;
+        saver.examenText = Child<TMP_InputField>(report, "Examen");
+        saver.diagnosticText = Child<TMP_InputField>(report, "Diagnostic");
+        saver.recommendationsText = Child<TMP_InputField>(report, "Recommandations");
+        var actions = saver.catManager = report.GetComponent<CATManager>();
+        actions.dropdown = Child<TMP_Dropdown>(report, "Dropdown");
+        actions.dropdown.options = new[] { "Conduite à tenir", "Repos", "Radiographie" }.Select(t => new TMP_Dropdown.OptionData(t)).ToList();
+        actions.dropdown.onValueChanged.AddListener(actions.AddEntry);
+        actions.entriesTransform = Host.Child(report, "Actions", typeof(RectTransform)).transform;
+        actions.entryPrefab = action;
+        saver.picturesRoaster = report.GetComponent<PicturesRoaster>();
+        saver.picturesRoaster.roasterTransform = Host.Child(report, "Pictures", typeof(RectTransform)).transform;
+        saver.picturesRoaster.picturePrefab = taken;
+        return saver;
+    }
+
+    [Fact]
+    public void CareActionsAreAddedOnceAndRemovedAndTheSaverLoadsTheFieldsBackOnTheNextScreen()
+    {
+        Host.Reset();
+        CompteRenduSaver saver = Object.Instantiate(ReportPrefab(false));
+        Host.Frame();
+        saver.examenText.text = "Douleur au carpe";
+        saver.diagnosticText.text = "Entorse";
+        saver.recommendationsText.text = "Repos strict";
+        TMP_Dropdown dropdown = saver.catManager.dropdown;
+        dropdown.value = 1;
+        dropdown.value = 2;
+        dropdown.value = 1;
+        Assert.Equal(new[] { "Repos", "Radiographie" }, saver.catManager.entriesTransform.GetComponentsInChildren<CATentry>().Select(e => e.text.text));
+        saver.catManager.entriesTransform.GetChild(0).GetComponentInChildren<Button>().onClick.Invoke();
+        dropdown.value = 2;
+        Host.Frame();
+        Assert.Equal(new[] { "Radiographie" }, saver.catManager.GetEntriesList());
+        Assert.Single(saver.catManager.entriesTransform.GetComponentsInChildren<CATentry>());
+        var photo = new Texture2D(4, 4);
+        saver.picturesRoaster.DisplayPicture(photo);
+        saver.Save();
+        Object.Destroy(saver.gameObject);
+
+        saver = Object.Instantiate(ReportPrefab(true));
+        Host.Frame();
+        Assert.Equal(new[] { "Douleur au carpe", "Entorse", "Repos strict" }, new[] { saver.examenText.text, saver.diagnosticText.text, saver.recommendationsText.text });
+        Assert.Equal("Radiographie", saver.catManager.entriesTransform.GetComponentInChildren<CATentry>().text.text);
+        Assert.Same(photo, saver.picturesRoaster.roasterTransform.GetComponentInChildren<TakenPicture>().rawImage.texture);
         Assert.Empty(Host.Errors);
     }
 }
