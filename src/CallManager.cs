@@ -111,13 +111,14 @@ public class CallManager : MonoBehaviour, IPayloadReceiver
     }
 
     /// <summary>
-    /// A consultation that is already hung up only reuses its stored hang-up time and sends
-    /// nothing.
+    /// A consultation that is already hung up only reuses its stored start and hang-up times and
+    /// sends nothing.
     /// </summary>
     public void HangUp()
     {
         if (consultation != null && consultation.status == Consultation.STATUS.HANGED)
         {
+            startCallTime = consultation.startedAt;
             hangUpCallTime = consultation.hungUpAt;
             return;
         }

@@ -124,7 +124,7 @@ public class CompteRenduManager : MonoBehaviour {
             // The trimmed label, with carriage returns removed, must be a key of videos, or the
             // dictionary lookup throws KeyNotFoundException and the whole payload fails.
             reportTakeActions += entry.label.Trim().Replace("\r", "") + "|" + videos[entry.label.Trim().Replace("\r", "")];
-            reportTakeActions += entry.label + "\n";
+            reportTakeActions += "\n";
         }
 
         TakenPicture[] pictures = roaster.GetComponentsInChildren<TakenPicture>();

@@ -30,9 +30,8 @@ public class FindCompteRenduManager : MonoBehaviour
             typeTextObject.text = ConsultationType.GetLabelFromTypeString(consultation.type);
             priceTextObject.text = String.Format("{0}€", consultation.GetTTCPrice());
             fullTextObject.text = fullTextObject.text.Replace("{0}", String.Format("{0}€", consultation.GetTTCPrice()));
-            // Half price is computed from consultation.price, not the TTC price shown for the full
-            // option; 25 gives "12.5€".
-            halfTextObject.text = halfTextObject.text.Replace("{0}", String.Format("{0:0.##}", consultation.price * 0.5f) + "€");
+            // Half of the TTC price shown for the full option; 30 gives "15€".
+            halfTextObject.text = halfTextObject.text.Replace("{0}", String.Format("{0:0.##}", consultation.GetTTCPrice() * 0.5f) + "€");
         }
 
         // Duration is shown even with no consultation; only the minute and second components are

@@ -24,7 +24,7 @@ public class ReportFieldsTests
     static PointerEventData Pointer() => new PointerEventData(EventSystem.current);
 
     /// <summary>The motifs field: one Autocomplete with its DisplayedList, and their prefabs.</summary>
-    static GameObject MotifsPrefab(string suggestions)
+    internal static GameObject MotifsPrefab(string suggestions)
     {
         GameObject entry = Host.Prefab("Entry", typeof(RectTransform), typeof(Image), typeof(AutoCompleteEntry));
         entry.GetComponent<AutoCompleteEntry>().text = Child<TextMeshProUGUI>(entry, "Text");
