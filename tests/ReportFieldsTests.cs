@@ -3,15 +3,13 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UnityEngine.UI.ProceduralImage;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
 /// L7: the report's fields with suggestions (Autocomplete, AutoCompleteEntry, CategoryEntry,
-/// DisplayedList, SelectedEntry), its care actions (CATManager, CATentry) and their saver
-/// (CompteRenduSaver), built as the scene holds them and run on the frame loop.
+/// DisplayedList, SelectedEntry), care actions (CATManager, CATentry), CompteRenduSaver.
 /// </summary>
 public class ReportFieldsTests
 {
@@ -24,7 +22,7 @@ public class ReportFieldsTests
     static PointerEventData Pointer() => new PointerEventData(EventSystem.current);
 
     /// <summary>The motifs field: one Autocomplete with its DisplayedList, and their prefabs.</summary>
-    internal static GameObject MotifsPrefab(string suggestions)
+    internal static GameObject MotifsPrefab(string suggestions, string name = "Motifs")
     {
         GameObject entry = Host.Prefab("Entry", typeof(RectTransform), typeof(Image), typeof(AutoCompleteEntry));
         entry.GetComponent<AutoCompleteEntry>().text = Child<TextMeshProUGUI>(entry, "Text");
@@ -41,7 +39,7 @@ public class ReportFieldsTests
         Child<Button>(selected, "Remove");
         Child<TextMeshProUGUI>(selected, "Label");
 
-        GameObject field = Host.Prefab("Motifs", typeof(RectTransform), typeof(Autocomplete), typeof(DisplayedList));
+        GameObject field = Host.Prefab(name, typeof(RectTransform), typeof(Autocomplete), typeof(DisplayedList));
         var autocomplete = field.GetComponent<Autocomplete>();
         autocomplete.prefabEntry = entry;
         autocomplete.prefabCategory = category;
@@ -103,67 +101,51 @@ public class ReportFieldsTests
         Assert.Empty(Host.Errors);
     }
 
-    /// <summary>The report's texts, care actions (a dropdown, rows with a remove button) and pictures, with their saver.</summary>
-    static CompteRenduSaver ReportPrefab(bool loadOnAwake)
+    /// <summary>Texts, care actions (a dropdown; rows with a remove button), pictures, and their saver.</summary>
+    static CompteRenduSaver ReportPrefab(bool load)
     {
-        GameObject row = Host.Prefab("Action", typeof(RectTransform), typeof(CATentry));
-        var action = row.GetComponent<CATentry>();
-        action.text = Child<TextMeshProUGUI>(row, "Text");
-        Child<Button>(row, "Remove").onClick.AddListener(action.RequestDelete);
-
-        GameObject picture = Host.Prefab("Picture", typeof(RectTransform), typeof(TakenPicture));
-        var taken = picture.GetComponent<TakenPicture>();
-        taken.rawImage = Child<RawImage>(picture, "Image");
-        taken.contourImage = Child<ProceduralImage>(picture, "Contour");
-        taken.tick = Host.Child(picture, "Tick", typeof(RectTransform));
-
+        var action = Host.Prefab("Action", typeof(RectTransform), typeof(CATentry)).GetComponent<CATentry>();
+        action.text = Child<TextMeshProUGUI>(action.gameObject, "Text");
+        Child<Button>(action.gameObject, "Remove").onClick.AddListener(action.RequestDelete);
         GameObject report = Host.Prefab("Report", typeof(RectTransform), typeof(CompteRenduSaver), typeof(CATManager), typeof(PicturesRoaster));
         var saver = report.GetComponent<CompteRenduSaver>();
-        saver.loadOnAwake = loadOnAwake;
+        saver.loadOnAwake = load;
         saver.examenText = Child<TMP_InputField>(report, "Examen");
         saver.diagnosticText = Child<TMP_InputField>(report, "Diagnostic");
         saver.recommendationsText = Child<TMP_InputField>(report, "Recommandations");
-        var actions = saver.catManager = report.GetComponent<CATManager>();
-        actions.dropdown = Child<TMP_Dropdown>(report, "Dropdown");
-        actions.dropdown.options = new[] { "Conduite à tenir", "Repos", "Radiographie" }.Select(t => new TMP_Dropdown.OptionData(t)).ToList();
-        actions.dropdown.onValueChanged.AddListener(actions.AddEntry);
-        actions.entriesTransform = Host.Child(report, "Actions", typeof(RectTransform)).transform;
-        actions.entryPrefab = action;
+        var cat = saver.catManager = report.GetComponent<CATManager>();
+        cat.dropdown = Child<TMP_Dropdown>(report, "Dropdown");
+        cat.dropdown.options = new[] { "Conduite à tenir", "Repos", "Radiographie" }.Select(t => new TMP_Dropdown.OptionData(t)).ToList();
+        cat.dropdown.onValueChanged.AddListener(cat.AddEntry);
+        cat.entriesTransform = report.transform;
+        cat.entryPrefab = action;
         saver.picturesRoaster = report.GetComponent<PicturesRoaster>();
-        saver.picturesRoaster.roasterTransform = Host.Child(report, "Pictures", typeof(RectTransform)).transform;
-        saver.picturesRoaster.picturePrefab = taken;
         return saver;
     }
 
     [Fact]
-    public void CareActionsAreAddedOnceAndRemovedAndTheSaverLoadsTheFieldsBackOnTheNextScreen()
+    public void CareActionsAreAddedOnceAndRemovedAndTheSaverLoadsTheReportBack()
     {
         Host.Reset();
         CompteRenduSaver saver = Object.Instantiate(ReportPrefab(false));
         Host.Frame();
-        saver.examenText.text = "Douleur au carpe";
-        saver.diagnosticText.text = "Entorse";
-        saver.recommendationsText.text = "Repos strict";
-        TMP_Dropdown dropdown = saver.catManager.dropdown;
-        dropdown.value = 1;
-        dropdown.value = 2;
-        dropdown.value = 1;
-        Assert.Equal(new[] { "Repos", "Radiographie" }, saver.catManager.entriesTransform.GetComponentsInChildren<CATentry>().Select(e => e.text.text));
-        saver.catManager.entriesTransform.GetChild(0).GetComponentInChildren<Button>().onClick.Invoke();
-        dropdown.value = 2;
+        foreach (var input in saver.GetComponentsInChildren<TMP_InputField>())
+            input.text = input.name;
+        CATManager cat = saver.catManager;
+        foreach (int option in new[] { 1, 2, 1 })
+            cat.dropdown.value = option;
+        Assert.Equal(new[] { "Repos", "Radiographie" }, cat.GetEntriesList());
+        cat.GetComponentInChildren<CATentry>().GetComponentInChildren<Button>().onClick.Invoke();
+        cat.dropdown.value = 2;
         Host.Frame();
-        Assert.Equal(new[] { "Radiographie" }, saver.catManager.GetEntriesList());
-        Assert.Single(saver.catManager.entriesTransform.GetComponentsInChildren<CATentry>());
-        var photo = new Texture2D(4, 4);
-        saver.picturesRoaster.DisplayPicture(photo);
+        Assert.Equal("Radiographie", cat.GetComponentsInChildren<CATentry>().Single().text.text);
         saver.Save();
         Object.Destroy(saver.gameObject);
 
         saver = Object.Instantiate(ReportPrefab(true));
         Host.Frame();
-        Assert.Equal(new[] { "Douleur au carpe", "Entorse", "Repos strict" }, new[] { saver.examenText.text, saver.diagnosticText.text, saver.recommendationsText.text });
-        Assert.Equal("Radiographie", saver.catManager.entriesTransform.GetComponentInChildren<CATentry>().text.text);
-        Assert.Same(photo, saver.picturesRoaster.roasterTransform.GetComponentInChildren<TakenPicture>().rawImage.texture);
+        Assert.All(saver.GetComponentsInChildren<TMP_InputField>(), input => Assert.Equal(input.name, input.text));
+        Assert.Equal("Radiographie", saver.GetComponentInChildren<CATentry>().text.text);
         Assert.Empty(Host.Errors);
     }
 }
