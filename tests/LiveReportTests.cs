@@ -217,4 +217,16 @@ public class LiveReportTests
         Assert.False(File.Exists(assets + "/1.png"));
         Assert.Contains("\"motifPrecision\":\"Oreille gauche\",\"examenClinique\":\"Conduit auditif rouge\"", File.ReadAllText(assets + "/config.json"));
     }
+
+    [Fact]
+    public void GetOrdoSendsTheTemplateAndOpensThePrescription()
+    {
+        App.FreshStart();
+        CompteRenduManager crm = Typed(Report(LoggedIn(), 106));
+        crm.GetOrdo();
+        Host.RunUntilIdle();
+        Assert.Equal(new[] { data + "/prescription.pdf" }, Opened(1));
+        Assert.Contains($"(Date : {crm.startDate:s})", Pdf("prescription.pdf"));
+        Assert.Contains("(Nettoyage)", Pdf("prescription.pdf"));
+    }
 }
