@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -47,6 +48,7 @@ public class OwnerTests
     {
         AnimalsLister lister = Child<AnimalsLister>(parent, "Animals");
         lister.prefab = AnimalIconPrefab();
+        lister.selectCallback = new UnityEngine.Events.UnityEvent();
         return lister;
     }
 
@@ -80,5 +82,105 @@ public class OwnerTests
         Assert.Equal("defaultDog", Picture(Icons(manager)[0]).name);
         Assert.Equal("Max", manager.GetComponentInChildren<AnimalsLister>().GetCurrentAnimal().name);
         App.Show(manager, "Animals");
+    }
+
+    static TMP_Text[] Summary(GameObject parent) =>
+        new[] { "Animal", "Type", "Clinic", "Price" }.Select(n => (TMP_Text)Child<TextMeshProUGUI>(parent, n)).ToArray();
+
+    /// <summary>The last booking step (or the urgency warning before it): summary, and the button that sends.</summary>
+    static CustomPanel ConfirmPanel(string name, CustomPanel ok)
+    {
+        CustomPanel panel = Panel(name, typeof(ConfirmRendezVous), typeof(GalraVoPayment));
+        ConfirmRendezVous confirm = panel.GetComponent<ConfirmRendezVous>();
+        TMP_Text[] texts = Summary(panel.gameObject);
+        (confirm.animalTextObject, confirm.consultationTypeTextObject, confirm.clinicTextObject, confirm.priceTextObject) = (texts[0], texts[1], texts[2], texts[3]);
+        confirm.button = Button(panel.gameObject, "Submit", confirm.SubmitConsultation).GetComponentInChildren<TMP_Text>();
+        confirm.consultOKPanel = ok;
+        return panel;
+    }
+
+    static CustomPanel SchedulePanel()
+    {
+        CustomPanel panel = Panel("Schedule", typeof(ScheduleConsultation));
+        ScheduleConsultation schedule = panel.GetComponent<ScheduleConsultation>();
+        schedule.animalsLister = Lister(panel.gameObject);
+        schedule.animalsLister.selectCallback.AddListener(schedule.UpdateView);
+        schedule.typeLister = Child<RDVTypeLister>(panel.gameObject, "Types");
+        schedule.typeLister.selectCallback = new UnityEngine.Events.UnityEvent();
+        schedule.typeLister.selectCallback.AddListener(schedule.UpdateView);
+        foreach (string type in new[] { "CONSLT", "POSTOP", "PREVNT", "URGNCY" })
+        {
+            Icon icon = Go(schedule.typeLister.gameObject, type, typeof(Button), typeof(Icon)).GetComponent<Icon>();
+            icon.Value = type;
+            icon.selectObject = Go(icon.gameObject, "Selected", typeof(Image));
+            icon.selectObject.SetActive(false);
+        }
+        TMP_Text[] texts = Summary(panel.gameObject);
+        (schedule.animalTextObject, schedule.consultationTypeTextObject, schedule.clinicTextObject, schedule.priceTextObject) = (texts[0], texts[1], texts[2], texts[3]);
+        schedule.nextButton = Button(panel.gameObject, "Next", schedule.CheckConsultationTypeAndPrepareRequest);
+        CustomPanel ok = Panel("ConsultOK");
+        schedule.confirmScreen = ConfirmPanel("Confirm", ok);
+        schedule.urgencyWarningScreen = ConfirmPanel("UrgencyWarning", ok);
+        return panel;
+    }
+
+    /// <summary>Picks an animal and a type (the type icon's click, wired in the inspector with its Icon, selects it in its lister).</summary>
+    static ScheduleConsultation Pick(InterfaceManager manager, string animal, string type)
+    {
+        ScheduleConsultation schedule = manager.GetComponentInChildren<ScheduleConsultation>();
+        if (type != null) schedule.typeLister.Select(schedule.typeLister.GetComponentsInChildren<Icon>().Single(i => i.Value == type));
+        if (animal != null) Icons(manager).Single(i => i.name.text == animal).GetComponent<Button>().onClick.Invoke();
+        return schedule;
+    }
+
+    static string Texts(CustomPanel panel) => string.Join(" ", panel.GetComponentsInChildren<TMP_Text>().Select(t => t.text));
+
+    static CustomPanel Current(InterfaceManager manager) => manager.panelsTransform.GetChild(0).GetComponent<CustomPanel>();
+
+    static void Next(InterfaceManager manager, ScheduleConsultation schedule, string panel)
+    {
+        schedule.nextButton.onClick.Invoke();
+        App.Show(manager, panel);
+    }
+
+    [Fact]
+    public void BookingAFreeTypeSendsItAndAPaidOneGoesThroughThePaymentPageUntilTheTestMarksItPaid()
+    {
+        GalraVoApi.Store store = App.FreshStart();
+        InterfaceManager manager = App.LoggedIn(true, Owner, "motdepasse3");
+        CustomPanel schedulePanel = SchedulePanel();
+        manager.ShowScreen(schedulePanel);
+        App.Show(manager, "Schedule");
+        ScheduleConsultation schedule = Pick(manager, null, "CONSLT");
+        Assert.False(schedule.nextButton.interactable);
+        Pick(manager, "Rex", null);
+        Assert.True(schedule.nextButton.interactable);
+        Assert.Equal("<b>Animal concerné :</b> Rex. <b>Type de consultation :</b> Médecine générale. <b>Votre clinique :</b> Clinique Vétérinaire des Tilleuls. <b>Tarif :</b> 30.00€.",
+            string.Join(" ", new[] { schedule.animalTextObject, schedule.consultationTypeTextObject, schedule.clinicTextObject, schedule.priceTextObject }.Select(t => t.text)));
+
+        Pick(manager, null, "POSTOP");
+        Next(manager, schedule, "Confirm");
+        Assert.Contains("Suivi. <b>Votre clinique :</b> Clinique Vétérinaire des Tilleuls. <b>Tarif :</b> 0.00€. Envoyer ma demande de rendez-vous", Texts(Current(manager)));
+        Current(manager).GetComponentInChildren<Button>().onClick.Invoke();
+        App.Show(manager, "ConsultOK");
+        Assert.Equal(("POSTOP", 20, null), ((string)store.Consultations[111]["type"], (int)store.Consultations[111]["animal"], store.Consultations[111]["awaitingPayment"]));
+
+        manager.ShowScreen(schedulePanel);
+        App.Show(manager, "Schedule");
+        Assert.False(Pick(manager, "Mimi", null).nextButton.interactable);
+        Next(manager, Pick(manager, null, "URGNCY"), "UrgencyWarning");
+        Button pay = Current(manager).GetComponentInChildren<Button>();
+        Assert.Contains("Mimi. <b>Type de consultation :</b> Urgence. <b>Votre clinique :</b> Clinique Vétérinaire des Tilleuls. <b>Tarif :</b> 60.00€. Procéder au paiement", Texts(Current(manager)));
+        pay.onClick.Invoke();
+        Host.RunUntilIdle();
+        Assert.Equal("Paiement échoué pour raison : 402 - Paiement refusé", manager.genericPopUp.titleTextObject.text);
+        Assert.NotNull(store.Consultations[112]["awaitingPayment"]);
+
+        // The answer to the second try comes on the next frame: the test pays before the page loads.
+        pay.onClick.Invoke();
+        Assert.True(SpinWait.SpinUntil(() => { lock (store.Sync) return store.Consultations.ContainsKey(113); }, 5000));
+        store.MarkPaid(113);
+        App.Show(manager, "ConsultOK");
+        Assert.Equal(("URGNCY", 21, 60.0), ((string)store.Consultations[113]["type"], (int)store.Consultations[113]["animal"], (double)store.Consultations[113]["price"] * 1.2));
     }
 }
