@@ -31,9 +31,8 @@ public class OwnerTests
     }
 
     /// <summary>An animal's icon: its name, its picture, its selection mark; a click selects it.</summary>
-    static AnimalIcon AnimalIconPrefab()
+    static AnimalIcon AnimalIcon(GameObject go)
     {
-        GameObject go = Host.Prefab("AnimalIcon", typeof(RectTransform), typeof(Button), typeof(AnimalIcon));
         AnimalIcon icon = go.GetComponent<AnimalIcon>();
         icon.name = Child<TextMeshProUGUI>(go, "Name");
         icon.displayer = Go(go, "Picture", typeof(RawImage), typeof(ImageDisplayer)).GetComponent<ImageDisplayer>();
@@ -47,7 +46,7 @@ public class OwnerTests
     static AnimalsLister Lister(GameObject parent)
     {
         AnimalsLister lister = Child<AnimalsLister>(parent, "Animals");
-        lister.prefab = AnimalIconPrefab();
+        lister.prefab = AnimalIcon(Host.Prefab("AnimalIcon", typeof(RectTransform), typeof(Button), typeof(AnimalIcon)));
         lister.selectCallback = new UnityEngine.Events.UnityEvent();
         return lister;
     }
@@ -182,5 +181,58 @@ public class OwnerTests
         store.MarkPaid(113);
         App.Show(manager, "ConsultOK");
         Assert.Equal(("URGNCY", 21, 60.0), ((string)store.Consultations[113]["type"], (int)store.Consultations[113]["animal"], (double)store.Consultations[113]["price"] * 1.2));
+    }
+
+    /// <summary>A consultation's card: its texts, the animal's icon, the cancel button.</summary>
+    static RDVCard Card(GameObject go)
+    {
+        RDVCard card = go.GetComponent<RDVCard>();
+        TMP_Text[] t = new[] { "Date", "Type", "Vet", "Clinic", "Price" }.Select(n => (TMP_Text)Child<TextMeshProUGUI>(go, n)).ToArray();
+        (card.dateTextObject, card.typeTextObject, card.vetTextObject, card.clinicTextObject, card.priceTextObject) = (t[0], t[1], t[2], t[3], t[4]);
+        card.icon = AnimalIcon(Go(go, "Icon", typeof(Button), typeof(AnimalIcon)));
+        card.cancelButton = Button(go, "Cancel", card.CancelAppointment).gameObject;
+        return card;
+    }
+
+    static RDVCard CardPrefab() => Card(Host.Prefab("Card", typeof(RectTransform), typeof(RDVCard)));
+
+    static int[] Ids(Component list) => list.GetComponentsInChildren<RDVCard>().Select(c => c.consultationData.id).ToArray();
+
+    static ConsultationLister Upcoming(string email, string password)
+    {
+        InterfaceManager manager = App.LoggedIn(true, email, password);
+        CustomPanel panel = Panel("Upcoming");
+        ConsultationLister lister = Child<ConsultationLister>(panel.gameObject, "List");
+        lister.prefab = CardPrefab();
+        lister.nextConsult = Card(Go(panel.gameObject, "Next", typeof(RDVCard)));
+        lister.startConsultButton = Child<Button>(panel.gameObject, "Start");
+        manager.ShowScreen(panel);
+        App.Show(manager, "Upcoming");
+        return manager.GetComponentInChildren<ConsultationLister>();
+    }
+
+    [Fact]
+    public void UpcomingShowsEveryCardTheEarliestAsNextStartableFrom15MinutesBeforeAndCancelRemovesOne()
+    {
+        GalraVoApi.Store store = App.FreshStart();
+        ConsultationLister lister = Upcoming(Owner, "motdepasse3");
+        Assert.Equal(new[] { 100, 102, 104, 105 }, Ids(lister));
+        Assert.Equal((105, true), (lister.nextConsult.consultationData.id, lister.startConsultButton.interactable));
+
+        // Owner 11's hung-up consultation is finished since: only a request and one in 2 days are left.
+        store = App.FreshStart();
+        store.Consultations[106]["finishedAt"] = GalraVoApi.Store.Date(System.DateTimeOffset.UtcNow);
+        lister = Upcoming(OneAnimal, "motdepasse4");
+        Assert.Equal(new[] { 101, 103 }, Ids(lister));
+        Assert.Equal("(en attente de validation) Urgence. (en attente de validation) Clinique Vétérinaire des Tilleuls. 60€.", string.Join(" ", lister.transform.GetChild(0).GetComponentsInChildren<TMP_Text>().Take(5).Select(t => t.text)));
+        Assert.Equal((103, "Hugo Bernard.", false), (lister.nextConsult.consultationData.id, lister.nextConsult.vetTextObject.text, lister.startConsultButton.interactable));
+        lister.transform.GetChild(1).GetComponent<RDVCard>().cancelButton.GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("Confirmer l'annulation de la consultation ?", InterfaceManager.Instance.genericPopUp.titleTextObject.text);
+        InterfaceManager.Instance.genericPopUp.ValidModal();
+        Host.RunUntilIdle();
+        Assert.NotNull(store.Consultations[103]["canceledAt"]);
+        Assert.Equal(new[] { 101 }, Ids(lister));
+        Assert.False(lister.nextConsult.gameObject.activeSelf || lister.startConsultButton.interactable);
+        Assert.Empty(Host.Errors);
     }
 }
