@@ -235,4 +235,21 @@ public class OwnerTests
         Assert.False(lister.nextConsult.gameObject.activeSelf || lister.startConsultButton.interactable);
         Assert.Empty(Host.Errors);
     }
+
+    [Fact]
+    public void HistoryPutsPastAndUpcomingConsultationsInTheirTwoLists()
+    {
+        App.FreshStart();
+        InterfaceManager manager = App.LoggedIn(true, Owner, "motdepasse3");
+        CustomPanel panel = Panel("History", typeof(ConsultationsHistory));
+        ConsultationsHistory history = panel.GetComponent<ConsultationsHistory>();
+        history.pastConsultations = Go(panel.gameObject, "Past").transform;
+        history.futureConsultations = Go(panel.gameObject, "Future").transform;
+        history.pastConsultationPrefab = history.futureConsultationPrefab = CardPrefab();
+        manager.ShowScreen(panel);
+        App.Show(manager, "History");
+        history = manager.GetComponentInChildren<ConsultationsHistory>();
+        Assert.Equal(new[] { 107, 105 }, Ids(history.pastConsultations));
+        Assert.Equal(new[] { 109, 104, 102, 100 }, Ids(history.futureConsultations));
+    }
 }

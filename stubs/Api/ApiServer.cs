@@ -348,7 +348,8 @@ public class ApiServer : IDisposable
         node != null && node.ToString().Contains(value.Trim(), StringComparison.OrdinalIgnoreCase);
 
     /// <summary>One filter of GET consultations: "%00" for unset, fieldMin/fieldMax for a date
-    /// range (a date that does not parse sets no bound), vets=3,7, otherwise the field's value.</summary>
+    /// range (a date that does not parse sets no bound; an unset date counts as the latest, so
+    /// fieldMin alone keeps the recent and the upcoming), vets=3,7, otherwise the field's value.</summary>
     static bool Matches(JsonObject c, string key, string value)
     {
         if (key == "vets")
@@ -359,7 +360,7 @@ public class ApiServer : IDisposable
         {
             JsonNode field = c[key[..^3]];
             if (field == null)
-                return false;
+                return key.EndsWith("Min");
             if (!DateTimeOffset.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTimeOffset bound))
                 return true;
             int order = DateTimeOffset.Parse(field.ToString(), CultureInfo.InvariantCulture).CompareTo(bound);
