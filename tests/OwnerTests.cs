@@ -252,4 +252,66 @@ public class OwnerTests
         Assert.Equal(new[] { 107, 105 }, Ids(history.pastConsultations));
         Assert.Equal(new[] { 109, 104, 102, 100 }, Ids(history.futureConsultations));
     }
+
+    static TMP_InputField Input(GameObject parent, string name)
+    {
+        TMP_InputField input = Child<TMP_InputField>(parent, name);
+        input.textComponent = Child<TextMeshProUGUI>(input.gameObject, "Text");
+        return input;
+    }
+
+    [Fact]
+    public void EditDetailsShowsThePhoneWithoutPrefixSendsOnlyTheChangedFieldsWithItAndReloadsTheOwner()
+    {
+        GalraVoApi.Store store = App.FreshStart();
+        InterfaceManager manager = App.LoggedIn(true, Owner, "motdepasse3");
+        CustomPanel panel = Panel("EditInfo", typeof(EditInformations));
+        EditInformations form = panel.GetComponent<EditInformations>();
+        foreach (string key in new[] { "lastname", "firstname", "phone", "email" })
+            form.inputsKeys[key] = Input(panel.gameObject, key);
+        Button(panel.gameObject, "Save", form.PrepareRequest);
+        manager.ShowScreen(panel);
+        App.Show(manager, "EditInfo");
+        form = manager.GetComponentInChildren<EditInformations>();
+        Assert.Equal("Martin Claire 612345678 " + Owner, string.Join(" ", form.inputsKeys.Values.Select(i => i.text)));
+        bool saved = false;
+        form.success.AddListener(() => saved = true);
+        store.Owners[10]["lastname"] = "Dupont"; // changed elsewhere meanwhile: the form leaves it
+        form.inputsKeys["firstname"].text = "Camille";
+        form.inputsKeys["phone"].text = "699999999";
+        form.GetComponentInChildren<Button>().onClick.Invoke();
+        Host.RunUntilIdle();
+        Assert.Equal("Dupont Camille +33-699999999", string.Join(" ", new[] { "lastname", "firstname", "phone" }.Select(k => store.Owners[10][k])));
+        Assert.True(saved);
+        Assert.Equal("Madame Dupont Camille", OwnerManager.Instance.GetOwnerName());
+    }
+
+    [Fact]
+    public void APictureFromTheGalleryIsShownAndAGalleryErrorShowsTheModal()
+    {
+        App.FreshStart();
+        InterfaceManager manager = App.LoggedIn(true, Owner, "motdepasse3");
+        string gallery = Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "gallery")).FullName;
+        System.Environment.SetEnvironmentVariable("EASYMOBILE_GALLERY", gallery);
+        File.WriteAllBytes(Path.Combine(gallery, "photo.png"), new Texture2D(3, 2).EncodeToPNG());
+        CustomPanel panel = Panel("Photo", typeof(AndroidImageLoader));
+        AndroidImageLoader loader = panel.GetComponent<AndroidImageLoader>();
+        loader.displayer = Go(panel.gameObject, "Picture", typeof(RawImage), typeof(ImageDisplayer)).GetComponent<ImageDisplayer>();
+        loader.displayer.image = loader.displayer.GetComponent<RawImage>();
+        Button(panel.gameObject, "Pick", loader.AskForImage);
+        manager.ShowScreen(panel);
+        App.Show(manager, "Photo");
+        Button pick = manager.panelsTransform.GetComponentInChildren<Button>();
+        pick.onClick.Invoke();
+        Host.RunUntilIdle();
+        Texture picture = manager.GetComponentInChildren<RawImage>().texture;
+        Assert.Equal((3, 2, false), (picture.width, picture.height, manager.loadingModal.activeSelf));
+
+        File.Delete(Path.Combine(gallery, "photo.png"));
+        pick.onClick.Invoke();
+        Host.RunUntilIdle();
+        Assert.True(manager.genericPopUp.gameObject.activeSelf);
+        Assert.Equal("No picture in the gallery.", manager.genericPopUp.titleTextObject.text);
+        Assert.Same(picture, manager.GetComponentInChildren<RawImage>().texture);
+    }
 }
