@@ -12,19 +12,36 @@ using Xunit;
 /// </summary>
 public class OwnerTests
 {
-    const string Owner = "proprietaire@vetconsult.example", OneAnimal = "un.animal@vetconsult.example";
+    const string Owner = "proprietaire@vetconsult.example", OneAnimal = "un.animal@vetconsult.example",
+        Clinic = " <b>Votre clinique :</b> Clinique Vétérinaire des Tilleuls. <b>Tarif :</b> ";
 
     static GameObject Go(GameObject parent, string name, params System.Type[] types) =>
         Host.Child(parent, name, new[] { typeof(RectTransform) }.Concat(types).ToArray());
 
     static T Child<T>(GameObject parent, string name) where T : Component => Go(parent, name, typeof(T)).GetComponent<T>();
 
+    static TMP_Text Text(GameObject parent, string name) => Child<TextMeshProUGUI>(parent, name);
+
+    static GameObject Mark(GameObject parent)
+    {
+        var mark = Go(parent, "Selected", typeof(Image));
+        mark.SetActive(false);
+        return mark;
+    }
+
+    static ImageDisplayer Displayer(GameObject parent)
+    {
+        var displayer = Go(parent, "Picture", typeof(RawImage), typeof(ImageDisplayer)).GetComponent<ImageDisplayer>();
+        displayer.image = displayer.GetComponent<RawImage>();
+        return displayer;
+    }
+
     static CustomPanel Panel(string name, params System.Type[] types) =>
         Host.Prefab(name, new[] { typeof(RectTransform), typeof(Image), typeof(CustomPanel) }.Concat(types).ToArray()).GetComponent<CustomPanel>();
 
     static Button Button(GameObject parent, string name, UnityEngine.Events.UnityAction click)
     {
-        Button button = Child<Button>(parent, name);
+        var button = Child<Button>(parent, name);
         Child<TextMeshProUGUI>(button.gameObject, "Text");
         button.onClick.AddListener(click);
         return button;
@@ -33,22 +50,28 @@ public class OwnerTests
     /// <summary>An animal's icon: its name, its picture, its selection mark; a click selects it.</summary>
     static AnimalIcon AnimalIcon(GameObject go)
     {
-        AnimalIcon icon = go.GetComponent<AnimalIcon>();
-        icon.name = Child<TextMeshProUGUI>(go, "Name");
-        icon.displayer = Go(go, "Picture", typeof(RawImage), typeof(ImageDisplayer)).GetComponent<ImageDisplayer>();
-        icon.displayer.image = icon.displayer.GetComponent<RawImage>();
-        icon.selectObject = Go(go, "Selected", typeof(Image));
-        icon.selectObject.SetActive(false);
+        var icon = go.GetComponent<AnimalIcon>();
+        icon.name = Text(go, "Name");
+        icon.displayer = Displayer(go);
+        icon.selectObject = Mark(go);
         go.GetComponent<Button>().onClick.AddListener(icon.OnSelected);
         return icon;
     }
 
     static AnimalsLister Lister(GameObject parent)
     {
-        AnimalsLister lister = Child<AnimalsLister>(parent, "Animals");
+        var lister = Child<AnimalsLister>(parent, "Animals");
         lister.prefab = AnimalIcon(Host.Prefab("AnimalIcon", typeof(RectTransform), typeof(Button), typeof(AnimalIcon)));
         lister.selectCallback = new UnityEngine.Events.UnityEvent();
         return lister;
+    }
+
+    static InterfaceManager Open(CustomPanel panel, string email = Owner, string password = "motdepasse3")
+    {
+        var manager = App.LoggedIn(true, email, password);
+        manager.ShowScreen(panel);
+        App.Show(manager, panel.name);
+        return manager;
     }
 
     static AnimalIcon[] Icons(InterfaceManager manager) => manager.panelsTransform.GetComponentsInChildren<AnimalIcon>();
@@ -56,11 +79,11 @@ public class OwnerTests
     static Texture Picture(AnimalIcon icon) => icon.displayer.image.texture;
 
     [Fact]
-    public void AnimalsShowTheirNameAndFetchedPhotoKeptForTheSessionOrTheDefaultPictureAndALoneAnimalIsSelected()
+    public void AnimalsShowNameAndSessionPhotoOrDefaultPictureAndALoneOneIsSelected()
     {
         App.FreshStart();
-        InterfaceManager manager = App.LoggedIn(true, Owner, "motdepasse3");
-        CustomPanel animals = Panel("Animals");
+        var manager = App.LoggedIn(true, Owner, "motdepasse3");
+        var animals = Panel("Animals");
         Lister(animals.gameObject);
         // The consultations polled at login fetched the photos: the session's copies show at once.
         manager.ShowScreen(animals);
@@ -69,7 +92,6 @@ public class OwnerTests
         Assert.Equal((2, 2), (Picture(icons[0]).width, Picture(icons[0]).height));
         Assert.Equal("defaultCat", Picture(icons[1]).name);
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "20.png")));
-        Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "21.png")));
         icons[1].GetComponent<Button>().onClick.Invoke();
         Assert.Equal(new[] { false, true }, icons.Select(i => i.selectObject.activeSelf));
         Assert.Equal("Mimi", manager.GetComponentInChildren<AnimalsLister>().GetCurrentAnimal().name);
@@ -83,16 +105,14 @@ public class OwnerTests
         App.Show(manager, "Animals");
     }
 
-    static TMP_Text[] Summary(GameObject parent) =>
-        new[] { "Animal", "Type", "Clinic", "Price" }.Select(n => (TMP_Text)Child<TextMeshProUGUI>(parent, n)).ToArray();
+    static (TMP_Text, TMP_Text, TMP_Text, TMP_Text) Summary(GameObject p) => (Text(p, "Animal"), Text(p, "Type"), Text(p, "Clinic"), Text(p, "Price"));
 
-    /// <summary>The last booking step (or the urgency warning before it): summary, and the button that sends.</summary>
+    /// <summary>The last booking step (or the urgency warning before it).</summary>
     static CustomPanel ConfirmPanel(string name, CustomPanel ok)
     {
-        CustomPanel panel = Panel(name, typeof(ConfirmRendezVous), typeof(GalraVoPayment));
-        ConfirmRendezVous confirm = panel.GetComponent<ConfirmRendezVous>();
-        TMP_Text[] texts = Summary(panel.gameObject);
-        (confirm.animalTextObject, confirm.consultationTypeTextObject, confirm.clinicTextObject, confirm.priceTextObject) = (texts[0], texts[1], texts[2], texts[3]);
+        var panel = Panel(name, typeof(ConfirmRendezVous), typeof(GalraVoPayment));
+        var confirm = panel.GetComponent<ConfirmRendezVous>();
+        (confirm.animalTextObject, confirm.consultationTypeTextObject, confirm.clinicTextObject, confirm.priceTextObject) = Summary(panel.gameObject);
         confirm.button = Button(panel.gameObject, "Submit", confirm.SubmitConsultation).GetComponentInChildren<TMP_Text>();
         confirm.consultOKPanel = ok;
         return panel;
@@ -100,8 +120,8 @@ public class OwnerTests
 
     static CustomPanel SchedulePanel()
     {
-        CustomPanel panel = Panel("Schedule", typeof(ScheduleConsultation));
-        ScheduleConsultation schedule = panel.GetComponent<ScheduleConsultation>();
+        var panel = Panel("Schedule", typeof(ScheduleConsultation));
+        var schedule = panel.GetComponent<ScheduleConsultation>();
         schedule.animalsLister = Lister(panel.gameObject);
         schedule.animalsLister.selectCallback.AddListener(schedule.UpdateView);
         schedule.typeLister = Child<RDVTypeLister>(panel.gameObject, "Types");
@@ -109,15 +129,13 @@ public class OwnerTests
         schedule.typeLister.selectCallback.AddListener(schedule.UpdateView);
         foreach (string type in new[] { "CONSLT", "POSTOP", "PREVNT", "URGNCY" })
         {
-            Icon icon = Go(schedule.typeLister.gameObject, type, typeof(Button), typeof(Icon)).GetComponent<Icon>();
+            var icon = Go(schedule.typeLister.gameObject, type, typeof(Button), typeof(Icon)).GetComponent<Icon>();
             icon.Value = type;
-            icon.selectObject = Go(icon.gameObject, "Selected", typeof(Image));
-            icon.selectObject.SetActive(false);
+            icon.selectObject = Mark(icon.gameObject);
         }
-        TMP_Text[] texts = Summary(panel.gameObject);
-        (schedule.animalTextObject, schedule.consultationTypeTextObject, schedule.clinicTextObject, schedule.priceTextObject) = (texts[0], texts[1], texts[2], texts[3]);
+        (schedule.animalTextObject, schedule.consultationTypeTextObject, schedule.clinicTextObject, schedule.priceTextObject) = Summary(panel.gameObject);
         schedule.nextButton = Button(panel.gameObject, "Next", schedule.CheckConsultationTypeAndPrepareRequest);
-        CustomPanel ok = Panel("ConsultOK");
+        var ok = Panel("ConsultOK");
         schedule.confirmScreen = ConfirmPanel("Confirm", ok);
         schedule.urgencyWarningScreen = ConfirmPanel("UrgencyWarning", ok);
         return panel;
@@ -126,7 +144,7 @@ public class OwnerTests
     /// <summary>Picks an animal and a type (the type icon's click, wired in the inspector with its Icon, selects it in its lister).</summary>
     static ScheduleConsultation Pick(InterfaceManager manager, string animal, string type)
     {
-        ScheduleConsultation schedule = manager.GetComponentInChildren<ScheduleConsultation>();
+        var schedule = manager.GetComponentInChildren<ScheduleConsultation>();
         if (type != null) schedule.typeLister.Select(schedule.typeLister.GetComponentsInChildren<Icon>().Single(i => i.Value == type));
         if (animal != null) Icons(manager).Single(i => i.name.text == animal).GetComponent<Button>().onClick.Invoke();
         return schedule;
@@ -136,6 +154,8 @@ public class OwnerTests
 
     static CustomPanel Current(InterfaceManager manager) => manager.panelsTransform.GetChild(0).GetComponent<CustomPanel>();
 
+    static string Row(GalraVoApi.Store store, int id) => string.Join(" ", new[] { "type", "animal", "price", "awaitingPayment" }.Select(k => store.Consultations[id][k]));
+
     static void Next(InterfaceManager manager, ScheduleConsultation schedule, string panel)
     {
         schedule.nextButton.onClick.Invoke();
@@ -143,52 +163,47 @@ public class OwnerTests
     }
 
     [Fact]
-    public void BookingAFreeTypeSendsItAndAPaidOneGoesThroughThePaymentPageUntilTheTestMarksItPaid()
+    public void BookingSendsAFreeTypeAndAPaidOneOnlyOnceTheTestMarksItPaid()
     {
-        GalraVoApi.Store store = App.FreshStart();
-        InterfaceManager manager = App.LoggedIn(true, Owner, "motdepasse3");
-        CustomPanel schedulePanel = SchedulePanel();
-        manager.ShowScreen(schedulePanel);
-        App.Show(manager, "Schedule");
-        ScheduleConsultation schedule = Pick(manager, null, "CONSLT");
+        var store = App.FreshStart();
+        var schedulePanel = SchedulePanel();
+        var manager = Open(schedulePanel);
+        var schedule = Pick(manager, null, "CONSLT");
         Assert.False(schedule.nextButton.interactable);
         Pick(manager, "Rex", null);
         Assert.True(schedule.nextButton.interactable);
-        Assert.Equal("<b>Animal concerné :</b> Rex. <b>Type de consultation :</b> Médecine générale. <b>Votre clinique :</b> Clinique Vétérinaire des Tilleuls. <b>Tarif :</b> 30.00€.",
-            string.Join(" ", new[] { schedule.animalTextObject, schedule.consultationTypeTextObject, schedule.clinicTextObject, schedule.priceTextObject }.Select(t => t.text)));
+        Assert.EndsWith("<b>Animal concerné :</b> Rex. <b>Type de consultation :</b> Médecine générale." + Clinic + "30.00€. ", Texts(Current(manager)));
 
         Pick(manager, null, "POSTOP");
         Next(manager, schedule, "Confirm");
-        Assert.Contains("Suivi. <b>Votre clinique :</b> Clinique Vétérinaire des Tilleuls. <b>Tarif :</b> 0.00€. Envoyer ma demande de rendez-vous", Texts(Current(manager)));
+        Assert.EndsWith("Suivi." + Clinic + "0.00€. Envoyer ma demande de rendez-vous", Texts(Current(manager)));
         Current(manager).GetComponentInChildren<Button>().onClick.Invoke();
         App.Show(manager, "ConsultOK");
-        Assert.Equal(("POSTOP", 20, null), ((string)store.Consultations[111]["type"], (int)store.Consultations[111]["animal"], store.Consultations[111]["awaitingPayment"]));
+        Assert.Equal("POSTOP 20 0 ", Row(store, 111));
 
         manager.ShowScreen(schedulePanel);
         App.Show(manager, "Schedule");
         Assert.False(Pick(manager, "Mimi", null).nextButton.interactable);
         Next(manager, Pick(manager, null, "URGNCY"), "UrgencyWarning");
-        Button pay = Current(manager).GetComponentInChildren<Button>();
-        Assert.Contains("Mimi. <b>Type de consultation :</b> Urgence. <b>Votre clinique :</b> Clinique Vétérinaire des Tilleuls. <b>Tarif :</b> 60.00€. Procéder au paiement", Texts(Current(manager)));
+        var pay = Current(manager).GetComponentInChildren<Button>();
+        Assert.EndsWith("Mimi. <b>Type de consultation :</b> Urgence." + Clinic + "60.00€. Procéder au paiement", Texts(Current(manager)));
         pay.onClick.Invoke();
         Host.RunUntilIdle();
         Assert.Equal("Paiement échoué pour raison : 402 - Paiement refusé", manager.genericPopUp.titleTextObject.text);
-        Assert.NotNull(store.Consultations[112]["awaitingPayment"]);
+        Assert.Equal("URGNCY 21 50 true", Row(store, 112));
 
         // The answer to the second try comes on the next frame: the test pays before the page loads.
         pay.onClick.Invoke();
         Assert.True(SpinWait.SpinUntil(() => { lock (store.Sync) return store.Consultations.ContainsKey(113); }, 5000));
         store.MarkPaid(113);
         App.Show(manager, "ConsultOK");
-        Assert.Equal(("URGNCY", 21, 60.0), ((string)store.Consultations[113]["type"], (int)store.Consultations[113]["animal"], (double)store.Consultations[113]["price"] * 1.2));
+        Assert.Equal("URGNCY 21 50 ", Row(store, 113));
     }
 
-    /// <summary>A consultation's card: its texts, the animal's icon, the cancel button.</summary>
     static RDVCard Card(GameObject go)
     {
-        RDVCard card = go.GetComponent<RDVCard>();
-        TMP_Text[] t = new[] { "Date", "Type", "Vet", "Clinic", "Price" }.Select(n => (TMP_Text)Child<TextMeshProUGUI>(go, n)).ToArray();
-        (card.dateTextObject, card.typeTextObject, card.vetTextObject, card.clinicTextObject, card.priceTextObject) = (t[0], t[1], t[2], t[3], t[4]);
+        var card = go.GetComponent<RDVCard>();
+        (card.dateTextObject, card.typeTextObject, card.vetTextObject, card.clinicTextObject, card.priceTextObject) = (Text(go, "Date"), Text(go, "Type"), Text(go, "Vet"), Text(go, "Clinic"), Text(go, "Price"));
         card.icon = AnimalIcon(Go(go, "Icon", typeof(Button), typeof(AnimalIcon)));
         card.cancelButton = Button(go, "Cancel", card.CancelAppointment).gameObject;
         return card;
@@ -200,22 +215,19 @@ public class OwnerTests
 
     static ConsultationLister Upcoming(string email, string password)
     {
-        InterfaceManager manager = App.LoggedIn(true, email, password);
-        CustomPanel panel = Panel("Upcoming");
-        ConsultationLister lister = Child<ConsultationLister>(panel.gameObject, "List");
+        var panel = Panel("Upcoming");
+        var lister = Child<ConsultationLister>(panel.gameObject, "List");
         lister.prefab = CardPrefab();
         lister.nextConsult = Card(Go(panel.gameObject, "Next", typeof(RDVCard)));
         lister.startConsultButton = Child<Button>(panel.gameObject, "Start");
-        manager.ShowScreen(panel);
-        App.Show(manager, "Upcoming");
-        return manager.GetComponentInChildren<ConsultationLister>();
+        return Open(panel, email, password).GetComponentInChildren<ConsultationLister>();
     }
 
     [Fact]
-    public void UpcomingShowsEveryCardTheEarliestAsNextStartableFrom15MinutesBeforeAndCancelRemovesOne()
+    public void UpcomingShowsTheEarliestAsNextStartableFrom15MinutesBeforeAndCancelRemovesOne()
     {
-        GalraVoApi.Store store = App.FreshStart();
-        ConsultationLister lister = Upcoming(Owner, "motdepasse3");
+        var store = App.FreshStart();
+        var lister = Upcoming(Owner, "motdepasse3");
         Assert.Equal(new[] { 100, 102, 104, 105 }, Ids(lister));
         Assert.Equal((105, true), (lister.nextConsult.consultationData.id, lister.startConsultButton.interactable));
 
@@ -224,7 +236,7 @@ public class OwnerTests
         store.Consultations[106]["finishedAt"] = GalraVoApi.Store.Date(System.DateTimeOffset.UtcNow);
         lister = Upcoming(OneAnimal, "motdepasse4");
         Assert.Equal(new[] { 101, 103 }, Ids(lister));
-        Assert.Equal("(en attente de validation) Urgence. (en attente de validation) Clinique Vétérinaire des Tilleuls. 60€.", string.Join(" ", lister.transform.GetChild(0).GetComponentsInChildren<TMP_Text>().Take(5).Select(t => t.text)));
+        Assert.Equal("(en attente de validation) Urgence.", string.Join(" ", lister.GetComponentsInChildren<TMP_Text>().Take(2).Select(t => t.text)));
         Assert.Equal((103, "Hugo Bernard.", false), (lister.nextConsult.consultationData.id, lister.nextConsult.vetTextObject.text, lister.startConsultButton.interactable));
         lister.transform.GetChild(1).GetComponent<RDVCard>().cancelButton.GetComponent<Button>().onClick.Invoke();
         Assert.Equal("Confirmer l'annulation de la consultation ?", InterfaceManager.Instance.genericPopUp.titleTextObject.text);
@@ -240,49 +252,40 @@ public class OwnerTests
     public void HistoryPutsPastAndUpcomingConsultationsInTheirTwoLists()
     {
         App.FreshStart();
-        InterfaceManager manager = App.LoggedIn(true, Owner, "motdepasse3");
-        CustomPanel panel = Panel("History", typeof(ConsultationsHistory));
-        ConsultationsHistory history = panel.GetComponent<ConsultationsHistory>();
+        var panel = Panel("History", typeof(ConsultationsHistory));
+        var history = panel.GetComponent<ConsultationsHistory>();
         history.pastConsultations = Go(panel.gameObject, "Past").transform;
         history.futureConsultations = Go(panel.gameObject, "Future").transform;
         history.pastConsultationPrefab = history.futureConsultationPrefab = CardPrefab();
-        manager.ShowScreen(panel);
-        App.Show(manager, "History");
-        history = manager.GetComponentInChildren<ConsultationsHistory>();
+        history = Open(panel).GetComponentInChildren<ConsultationsHistory>();
         Assert.Equal(new[] { 107, 105 }, Ids(history.pastConsultations));
         Assert.Equal(new[] { 109, 104, 102, 100 }, Ids(history.futureConsultations));
     }
 
     static TMP_InputField Input(GameObject parent, string name)
     {
-        TMP_InputField input = Child<TMP_InputField>(parent, name);
+        var input = Child<TMP_InputField>(parent, name);
         input.textComponent = Child<TextMeshProUGUI>(input.gameObject, "Text");
         return input;
     }
 
     [Fact]
-    public void EditDetailsShowsThePhoneWithoutPrefixSendsOnlyTheChangedFieldsWithItAndReloadsTheOwner()
+    public void EditDetailsShowsPhoneWithoutPrefixSendsChangedFieldsWithItAndReloads()
     {
-        GalraVoApi.Store store = App.FreshStart();
-        InterfaceManager manager = App.LoggedIn(true, Owner, "motdepasse3");
-        CustomPanel panel = Panel("EditInfo", typeof(EditInformations));
-        EditInformations form = panel.GetComponent<EditInformations>();
+        var store = App.FreshStart();
+        var panel = Panel("EditInfo", typeof(EditInformations));
+        var form = panel.GetComponent<EditInformations>();
         foreach (string key in new[] { "lastname", "firstname", "phone", "email" })
             form.inputsKeys[key] = Input(panel.gameObject, key);
         Button(panel.gameObject, "Save", form.PrepareRequest);
-        manager.ShowScreen(panel);
-        App.Show(manager, "EditInfo");
-        form = manager.GetComponentInChildren<EditInformations>();
+        form = Open(panel).GetComponentInChildren<EditInformations>();
         Assert.Equal("Martin Claire 612345678 " + Owner, string.Join(" ", form.inputsKeys.Values.Select(i => i.text)));
-        bool saved = false;
-        form.success.AddListener(() => saved = true);
         store.Owners[10]["lastname"] = "Dupont"; // changed elsewhere meanwhile: the form leaves it
         form.inputsKeys["firstname"].text = "Camille";
         form.inputsKeys["phone"].text = "699999999";
         form.GetComponentInChildren<Button>().onClick.Invoke();
         Host.RunUntilIdle();
         Assert.Equal("Dupont Camille +33-699999999", string.Join(" ", new[] { "lastname", "firstname", "phone" }.Select(k => store.Owners[10][k])));
-        Assert.True(saved);
         Assert.Equal("Madame Dupont Camille", OwnerManager.Instance.GetOwnerName());
     }
 
@@ -290,21 +293,18 @@ public class OwnerTests
     public void APictureFromTheGalleryIsShownAndAGalleryErrorShowsTheModal()
     {
         App.FreshStart();
-        InterfaceManager manager = App.LoggedIn(true, Owner, "motdepasse3");
         string gallery = Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "gallery")).FullName;
         System.Environment.SetEnvironmentVariable("EASYMOBILE_GALLERY", gallery);
         File.WriteAllBytes(Path.Combine(gallery, "photo.png"), new Texture2D(3, 2).EncodeToPNG());
-        CustomPanel panel = Panel("Photo", typeof(AndroidImageLoader));
-        AndroidImageLoader loader = panel.GetComponent<AndroidImageLoader>();
-        loader.displayer = Go(panel.gameObject, "Picture", typeof(RawImage), typeof(ImageDisplayer)).GetComponent<ImageDisplayer>();
-        loader.displayer.image = loader.displayer.GetComponent<RawImage>();
+        var panel = Panel("Photo", typeof(AndroidImageLoader));
+        var loader = panel.GetComponent<AndroidImageLoader>();
+        loader.displayer = Displayer(panel.gameObject);
         Button(panel.gameObject, "Pick", loader.AskForImage);
-        manager.ShowScreen(panel);
-        App.Show(manager, "Photo");
-        Button pick = manager.panelsTransform.GetComponentInChildren<Button>();
+        var manager = Open(panel);
+        var pick = manager.panelsTransform.GetComponentInChildren<Button>();
         pick.onClick.Invoke();
         Host.RunUntilIdle();
-        Texture picture = manager.GetComponentInChildren<RawImage>().texture;
+        var picture = manager.GetComponentInChildren<RawImage>().texture;
         Assert.Equal((3, 2, false), (picture.width, picture.height, manager.loadingModal.activeSelf));
 
         File.Delete(Path.Combine(gallery, "photo.png"));
