@@ -61,7 +61,7 @@ public static class Scene
         Button(popUp.addForm.gameObject, "Submit", "Ajouter", popUp.addForm.Submit);
         popUp.addForm.success.AddListener(popUp.Close);
         popUp.editForm = Form<EditVeterinaire>(popUpObject, "EditVeterinaire", "firstname", "lastname", "councilNumber");
-        Button(popUp.editForm.gameObject, "Submit", "Modifier", popUp.editForm.Submit);
+        Button(popUp.editForm.gameObject, "Submit", "Modifier", popUp.editForm.PrepareRequest);
         popUp.editForm.success.AddListener(popUp.Close);
         popUp.closeButton = Button(popUpObject, "Close", "Fermer", popUp.Close).gameObject;
         popUpObject.SetActive(false);

@@ -77,6 +77,8 @@ public class ClinicDashboardTests
         card.icon.displayer = Displayer(card.icon.gameObject);
         card.refundGameObject = Go(go, "Refund");
         card.cancelButton = Button(go, "Cancel", card.CancelAppointment);
+        Button(go, "Report", card.OpenCR);
+        Button(go, "Prescription", card.OpenOrdonnance);
         return card;
     }
 
@@ -338,10 +340,6 @@ public class ClinicDashboardTests
         Store store = App.FreshStart();
         InterfaceManager manager = App.LoggedIn(false, Clinic, "motdepasse1");
         VetPopUp popUp = manager.GetComponentInChildren<VetPopUp>(true);
-        // The inspector wires a patch form's button to PrepareRequest (example/Scene.cs wires Submit).
-        Button submit = Named(popUp.editForm, "Submit").GetComponent<Button>();
-        submit.onClick.RemoveAllListeners();
-        submit.onClick.AddListener(popUp.editForm.PrepareRequest);
         string[] fields = { "firstname", "lastname", "councilNumber" };
 
         popUp.Activate(ClinicManager.Instance.GetVets().Single(v => v.id == 4), false);
@@ -455,5 +453,28 @@ public class ClinicDashboardTests
         Assert.Equal(108, card.consultationData.id);
         Assert.Equal("12€.", card.priceTextObject.text);
         Assert.True(card.refundGameObject.activeSelf && filter.selectInstances[2].tick.activeSelf);
+    }
+
+    [Fact]
+    public void AFinishedCardInTheHistoryOpensItsPapersAndAnUnfinishedOneShowsTheServersError()
+    {
+        App.FreshStart();
+        InterfaceManager manager = Dashboard(Clinic, "motdepasse1");
+        Click(CardOf(manager, "Scheduled", 106), "Report");
+        Assert.Equal("\"La consultation n'est pas terminée\"", manager.errorPanel.errorMessage.text);
+
+        DashboardMenu menu = manager.GetComponentInChildren<DashboardMenu>();
+        Click(menu, "Historique");
+        Transform tab = menu.dashboardContent.GetChild(3);
+        FilterModule filter = tab.GetComponentInChildren<FilterModule>();
+        (filter.from.DateTime, filter.to.DateTime) = (DateTime.Today.AddDays(-10), DateTime.Today);
+        Click(tab, "Filtrer");
+        RDVCard card = Named(tab, "Cards").GetComponentInChildren<RDVCard>();
+        Click(card, "Report");
+        Click(card, "Prescription");
+        string data = Application.persistentDataPath;
+        System.Threading.SpinWait.SpinUntil(() => App.Opened().Length == 2, 5000);
+        Assert.Equal(new[] { data + "/Compte-rendu GV-000107.pdf", data + "/Ordonnance GV-000107.pdf" }, App.Opened());
+        Assert.Contains("(Repos strict 10 jours)", System.IO.File.ReadAllText(App.Opened()[1], System.Text.Encoding.Latin1));
     }
 }

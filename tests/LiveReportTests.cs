@@ -229,25 +229,4 @@ public class LiveReportTests
         Assert.Contains($"(Date : {crm.startDate:s})", Pdf("prescription.pdf"));
         Assert.Contains("(Nettoyage)", Pdf("prescription.pdf"));
     }
-
-    [Fact]
-    public void FinishedCardOpensItsPapersUnfinishedShowsTheError()
-    {
-        App.FreshStart();
-        InterfaceManager manager = LoggedIn();
-        Click(Card(manager, 106), "Report");
-        Assert.Equal("\"La consultation n'est pas terminée\"", manager.errorPanel.errorMessage.text);
-
-        manager = App.Load(true, "FirstPanel");
-        var history = Add<ConsultationsHistory>(manager.truePanel.gameObject, "History");
-        history.pastConsultationPrefab = history.futureConsultationPrefab = CardPrefab();
-        history.pastConsultations = history.futureConsultations = history.transform;
-        App.LogIn(manager, "proprietaire@vetconsult.example", "motdepasse3");
-        App.Show(manager, "TruePanel");
-        Click(Card(manager, 107), "Report");
-        Click(Card(manager, 107), "Prescription");
-        Assert.Equal(new[] { data + "/Compte-rendu GV-000107.pdf", data + "/Ordonnance GV-000107.pdf" }, Opened(2));
-        Assert.StartsWith("%PDF", Pdf("Compte-rendu GV-000107.pdf"));
-        Assert.Contains("(Repos strict 10 jours)", Pdf("Ordonnance GV-000107.pdf"));
-    }
 }

@@ -62,7 +62,7 @@ public class ReportFieldsTests
     [Fact]
     public void SuggestionsFromTheTextAssetBecomeEntriesAndCategoriesOpenTheirSubEntries()
     {
-        Host.Reset();
+        App.FreshStart();
         new GameObject("EventSystem", typeof(EventSystem));
         GameObject motifs = Object.Instantiate(MotifsPrefab("Otite\nOtite externe\nBoiterie:antérieure,postérieure\nVomissements"));
         var autocomplete = motifs.GetComponent<Autocomplete>();
@@ -126,7 +126,7 @@ public class ReportFieldsTests
     [Fact]
     public void CareActionsAreAddedOnceAndRemovedAndTheSaverLoadsTheReportBack()
     {
-        Host.Reset();
+        App.FreshStart();
         CompteRenduSaver saver = Object.Instantiate(ReportPrefab(false));
         Host.Frame();
         foreach (var input in saver.GetComponentsInChildren<TMP_InputField>())
