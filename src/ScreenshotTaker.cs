@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// source.texture must be a Texture2D or the camera's WebCamTexture.
+/// source.texture must be a Texture2D, because Screenshot casts it directly.
 /// </summary>
 public class ScreenshotTaker : MonoBehaviour
 {
@@ -67,8 +67,8 @@ public class ScreenshotTaker : MonoBehaviour
     public void Screenshot()
     {
         // Copies the source pixels; GetPixels needs the source texture to be readable.
-        Texture2D s = new Texture2D(source.texture.width, source.texture.height, (source.texture as Texture2D)?.format ?? TextureFormat.RGBA32, false, false);
-        Color[] pix = source.texture is WebCamTexture camera ? camera.GetPixels() : ((Texture2D)source.texture).GetPixels();
+        Texture2D s = new Texture2D(source.texture.width, source.texture.height, ((Texture2D)source.texture).format, false, false);
+        Color[] pix = ((Texture2D)source.texture).GetPixels();
         s.SetPixels(pix);
         s.Apply();
         s = rotateTexture(s, true);

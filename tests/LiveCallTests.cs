@@ -264,6 +264,7 @@ public class LiveCallTests
         CallApp owner = Peer("room-102");
         owner.screenshotTaker = owner.ui.uLocalVideoImage.gameObject.AddComponent<ScreenshotTaker>();
         owner.screenshotTaker.picturesRoaster = Add<PicturesRoaster>(owner.gameObject, "Roaster");
+        owner.ui.uLocalVideoImage.texture = new Texture2D(2, 3); // the owner's own frame as the call shows it
         Host.RunUntilIdle();
         live.startButton.onClick.Invoke();
         // The owner's camera frame as the call shows it: 2 wide, 3 high.

@@ -184,11 +184,5 @@ namespace UnityEngine
         {
             isPlaying = false;
         }
-
-        /// <summary>The current frame: blank, of the asked size.</summary>
-        public Color[] GetPixels()
-        {
-            return new Color[width * height];
-        }
     }
 }
