@@ -24,9 +24,13 @@ public class AssignConsultation : MonoBehaviour
 
     Consultation curConsult;
 
+    string contactNameTemplate, contactPhoneTemplate;
+
     void Awake()
     {
         veterinariesDico = new Dictionary<string, int>();
+        contactNameTemplate = contactNameTextObject.text;
+        contactPhoneTemplate = contactPhoneTextObject.text;
 
         List<Veterinary> vets = ClinicManager.Instance.GetVets();
         List<TMP_Dropdown.OptionData> toto = new List<TMP_Dropdown.OptionData>();
@@ -51,8 +55,8 @@ public class AssignConsultation : MonoBehaviour
 
 
         // The texts are templates in which "{0}" is replaced by the owner's name and phone.
-        contactNameTextObject.text = contactNameTextObject.text.Replace("{0}", consultation.owner.GetFormattedName(false));
-        contactPhoneTextObject.text = contactPhoneTextObject.text.Replace("{0}", consultation.owner.phone);
+        contactNameTextObject.text = contactNameTemplate.Replace("{0}", consultation.owner.GetFormattedName(false));
+        contactPhoneTextObject.text = contactPhoneTemplate.Replace("{0}", consultation.owner.phone);
     }
 
     public void AssignConsult()

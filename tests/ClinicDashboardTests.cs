@@ -291,6 +291,8 @@ public class ClinicDashboardTests
             Assert.False(assign.gameObject.activeSelf);
             Assert.Equal("Hugo Bernard.", CardOf(manager, "Scheduled", 100).vetTextObject.text);
             Assert.Equal(new[] { 101 }, Ids(manager, "Requests"));
+            Click(CardOf(manager, "Requests", 101), "Assign");
+            Assert.Equal("Contact : Mr Leroy", assign.contactNameTextObject.text);
         }
         finally
         {
