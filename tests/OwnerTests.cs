@@ -85,7 +85,7 @@ public class OwnerTests
         var manager = App.LoggedIn(true, Owner, "motdepasse3");
         var animals = Panel("Animals");
         Lister(animals.gameObject);
-        // The consultations polled at login fetched the photos: the session's copies show at once.
+        // Rex's photo comes inline with the owner's animals; the consultations polled at login fetched it by id and wrote it.
         manager.ShowScreen(animals);
         AnimalIcon[] icons = Icons(manager);
         Assert.Equal(new[] { "Rex", "Mimi" }, icons.Select(i => i.name.text));

@@ -137,7 +137,7 @@ public class Store
     public IEnumerable<int> VetsOf(int clinic) =>
         Vets.Values.Where(v => (int)v["clinic"] == clinic && v["deleted"] == null).Select(v => (int)v["id"]);
 
-    /// <summary>No photo (the app asks animals/{id}/photo) and no nulls, as Animal.FromJSONObject reads.</summary>
+    /// <summary>No photo (the app asks animals/{id}/photo; only the owner's account has it inline) and no nulls, as Animal.FromJSONObject reads.</summary>
     public JsonObject AnimalJson(int id) => Copy(Animals[id], true, "photo", "owner", "deleted");
 
     public JsonObject VetJson(int id) => Copy(Vets[id], false, "clinic", "deleted");
@@ -153,10 +153,14 @@ public class Store
         return client;
     }
 
-    /// <summary>GET owners/{id}, as OwnerManager reads it; clinic is {} for an owner without one.</summary>
+    /// <summary>GET owners/{id}, as OwnerManager reads it: the animals carry their photo inline when they have one
+    /// (Animal.FromJSONObject decodes it); clinic is {} for an owner without one.</summary>
     public JsonObject OwnerJson(int id)
     {
         JsonObject owner = Client(id);
+        foreach (JsonNode animal in owner["animals"].AsArray())
+            if (Animals[(int)animal["id"]]["photo"] is JsonNode photo)
+                animal["photo"] = photo.DeepClone();
         int? clinic = (int?)Owners[id]["clinic"];
         owner["clinicCode"] = clinic == null ? null : (string)Clinics[clinic.Value]["clinicCode"];
         owner["user"] = new JsonObject { ["id"] = id, ["email"] = owner["email"].DeepClone() };
