@@ -71,7 +71,7 @@ public class LiveReportTests
         crm.examen.textComponent = cr.examenClinique = Text(go, "ExamenText");
         crm.recommandations = Add<TMP_InputField>(go, "Recommandations");
         crm.recommandations.textComponent = cr.recommandations = Text(go, "RecommandationsText");
-        crm.assetCR = new TextAsset("{\"data\":{\"consultation\":{\"reference\":\"DEMO\"}}}");
+        crm.assetCR = new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "CR.json")));
         var back = Add<CustomButton>(go, "Back");
         back.panelPrefab = manager.truePanel;
         crm.successCallback = new UnityEvent();
