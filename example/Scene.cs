@@ -1,6 +1,7 @@
 // The host's part of the Unity player: builds InterfaceManager's scene root as the scene holds it
 // (canvas, panels as prefabs, error panel, pop-up, loading modal, header, return, update-required)
-// and describes what the screen stand-in shows.
+// and describes what the screen stand-in shows. Its UI builders (Child, Add, Text, Input) build the
+// tests' screens too.
 using System.Linq;
 using System.Text;
 using TMPro;
@@ -9,21 +10,25 @@ using UnityEngine.UI;
 
 public static class Scene
 {
-    static GameObject Child(GameObject parent, string name, params System.Type[] types) =>
+    /// <summary>A UI object (RectTransform and those components) under the parent, as the scene holds them.</summary>
+    public static GameObject Child(GameObject parent, string name, params System.Type[] types) =>
         Host.Child(parent, name, new[] { typeof(RectTransform) }.Concat(types).ToArray());
 
-    static TMP_Text Text(GameObject parent, string name, string text = "")
+    public static T Add<T>(GameObject parent, string name, params System.Type[] more) where T : Component =>
+        Child(parent, name, new[] { typeof(T) }.Concat(more).ToArray()).GetComponent<T>();
+
+    public static TMP_Text Text(GameObject parent, string name, string text = "")
     {
-        TMP_Text label = Child(parent, name, typeof(TextMeshProUGUI)).GetComponent<TMP_Text>();
+        TMP_Text label = Add<TextMeshProUGUI>(parent, name);
         label.text = text;
         return label;
     }
 
-    static TMP_InputField Input(GameObject parent, string name)
+    public static TMP_InputField Input(GameObject parent, string name)
     {
-        GameObject go = Child(parent, name, typeof(TMP_InputField));
-        go.GetComponent<TMP_InputField>().textComponent = Text(go, "Text");
-        return go.GetComponent<TMP_InputField>();
+        TMP_InputField input = Add<TMP_InputField>(parent, name);
+        input.textComponent = Text(input.gameObject, "Text");
+        return input;
     }
 
     static Button Button(GameObject parent, string name, string text, UnityEngine.Events.UnityAction click = null)
@@ -44,7 +49,7 @@ public static class Scene
 
     static T Form<T>(GameObject parent, string name, params string[] fields) where T : BaseRequestInterface
     {
-        T form = Child(parent, name, typeof(T)).GetComponent<T>();
+        T form = Add<T>(parent, name);
         foreach (string field in fields) form.inputsKeys[field] = Input(form.gameObject, field);
         return form;
     }

@@ -7,6 +7,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Scene;
 
 /// <summary>
 /// C1-C10: the clinic's dashboard (its tabs, the consultation columns, vets, prices, clients,
@@ -17,28 +18,9 @@ public class ClinicDashboardTests
     const string Clinic = "clinique@vetconsult.example", NewClinic = "nouvelle.clinique@vetconsult.example";
     static readonly string[] Tabs = { "Consultations", "Tarifs", "Clients", "Historique", "Compte" };
 
-    static GameObject Go(GameObject parent, string name, params Type[] types) =>
-        Host.Child(parent, name, new[] { typeof(RectTransform) }.Concat(types).ToArray());
-
-    static T Add<T>(GameObject parent, string name) where T : Component => Go(parent, name, typeof(T)).GetComponent<T>();
-
-    static TMP_Text Text(GameObject parent, string name, string text = "")
-    {
-        TMP_Text label = Add<TextMeshProUGUI>(parent, name);
-        label.text = text;
-        return label;
-    }
-
-    static TMP_InputField Input(GameObject parent, string name)
-    {
-        TMP_InputField input = Add<TMP_InputField>(parent, name);
-        input.textComponent = Text(input.gameObject, "Text");
-        return input;
-    }
-
     static GameObject Button(GameObject parent, string name, UnityEngine.Events.UnityAction click)
     {
-        GameObject go = Go(parent, name, typeof(Image), typeof(Button));
+        GameObject go = Child(parent, name, typeof(Image), typeof(Button));
         go.GetComponent<Button>().onClick.AddListener(click);
         return go;
     }
@@ -60,7 +42,7 @@ public class ClinicDashboardTests
 
     static ImageDisplayer Displayer(GameObject parent)
     {
-        ImageDisplayer displayer = Go(parent, "Picture", typeof(RawImage), typeof(ImageDisplayer)).GetComponent<ImageDisplayer>();
+        ImageDisplayer displayer = Child(parent, "Picture", typeof(RawImage), typeof(ImageDisplayer)).GetComponent<ImageDisplayer>();
         displayer.image = displayer.GetComponent<RawImage>();
         return displayer;
     }
@@ -68,14 +50,14 @@ public class ClinicDashboardTests
     /// <summary>A consultation card: a prefab when parent is null.</summary>
     static RDVCard Card(GameObject parent, string name)
     {
-        GameObject go = parent == null ? Host.Prefab(name, typeof(RectTransform), typeof(Image), typeof(RDVCard)) : Go(parent, name, typeof(Image), typeof(RDVCard));
+        GameObject go = parent == null ? Host.Prefab(name, typeof(RectTransform), typeof(Image), typeof(RDVCard)) : Child(parent, name, typeof(Image), typeof(RDVCard));
         RDVCard card = go.GetComponent<RDVCard>();
         foreach (string text in new[] { "type", "date", "vet", "clinic", "price", "owner", "ownerPhone" })
             typeof(RDVCard).GetField(text + "TextObject").SetValue(card, Text(go, text));
         card.icon = Add<AnimalIcon>(go, "Animal");
         card.icon.name = Text(card.icon.gameObject, "Name");
         card.icon.displayer = Displayer(card.icon.gameObject);
-        card.refundGameObject = Go(go, "Refund");
+        card.refundGameObject = Child(go, "Refund");
         card.cancelButton = Button(go, "Cancel", card.CancelAppointment);
         Button(go, "Report", card.OpenCR);
         Button(go, "Prescription", card.OpenOrdonnance);
@@ -85,17 +67,17 @@ public class ClinicDashboardTests
     static void ConsultationsTab(GameObject tab)
     {
         ClinicConsultationLister lister = Add<ClinicConsultationLister>(tab, "Lister");
-        lister.futureRDVTransform = Go(tab, "Scheduled").transform;
-        lister.RDVrequestTransform = Go(tab, "Requests").transform;
+        lister.futureRDVTransform = Child(tab, "Scheduled").transform;
+        lister.RDVrequestTransform = Child(tab, "Requests").transform;
         lister.futureRDVPrefab = Card(null, "ScheduledCard");
         GameObject card = lister.futureRDVPrefab.gameObject;
         Accordion accordion = card.AddComponent<Accordion>();
         accordion.dateTextObject = Text(card, "AccordionDate");
         accordion.descriptionTextObject = Text(card, "Description");
-        accordion.plusGO = Go(card, "Plus");
-        accordion.moinsGO = Go(card, "Moins");
+        accordion.plusGO = Child(card, "Plus");
+        accordion.moinsGO = Child(card, "Moins");
         accordion.moinsGO.SetActive(false);
-        accordion.objectsToToggle = new() { Go(card, "Details") };
+        accordion.objectsToToggle = new() { Child(card, "Details") };
         accordion.objectsToToggle[0].SetActive(false);
         Button(card, "Toggle", accordion.Toggle);
         lister.RDVrequestPrefab = Card(null, "RequestCard");
@@ -138,7 +120,7 @@ public class ClinicDashboardTests
         tarifs.passwordConfirm = Confirm(tab);
         Button(tab, "Enregistrer", tarifs.UpdateTarifs);
         CheckTarifs check = Add<CheckTarifs>(tab, "CheckTarifs");
-        check.tarifsWarning = Go(check.gameObject, "Warning");
+        check.tarifsWarning = Child(check.gameObject, "Warning");
     }
 
     static void ClientsTab(GameObject tab)
@@ -146,31 +128,31 @@ public class ClinicDashboardTests
         ClientsManager clients = Add<ClientsManager>(tab, "ClientsManager");
         clients.fields["lastname"] = Input(tab, "lastname");
         clients.fields["phone"] = Input(tab, "phone");
-        clients.listTransform = Go(tab, "Rows").transform;
+        clients.listTransform = Child(tab, "Rows").transform;
         GameObject row = Host.Prefab("RowContact", typeof(RectTransform), typeof(RowContact));
         RowContact contact = clients.rowContactPrefab = row.GetComponent<RowContact>();
         contact.nomTextObject = Text(row, "Nom");
         contact.telTextObject = Text(row, "Tel");
         contact.animalTextObject = Text(row, "Animal");
-        contact.chien = Go(row, "Chien");
-        contact.chat = Go(row, "Chat");
+        contact.chien = Child(row, "Chien");
+        contact.chat = Child(row, "Chat");
         Button(tab, "Filtrer", clients.Filter);
     }
 
     static void HistoryTab(GameObject tab)
     {
         HistoriqueInformations history = Add<HistoriqueInformations>(tab, "Historique");
-        foreach (var (field, value) in new (string, object)[] { ("rdvPrefab", Card(null, "HistoryCard")), ("rdvListTransform", Go(tab, "Cards").transform) })
+        foreach (var (field, value) in new (string, object)[] { ("rdvPrefab", Card(null, "HistoryCard")), ("rdvListTransform", Child(tab, "Cards").transform) })
             typeof(HistoriqueInformations).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(history, value);
         FilterModule filter = history.filterModule = Add<FilterModule>(tab, "FilterModule");
         filter.from = Add<Paroxe.SuperCalendar.Calendar>(tab, "From");
         filter.to = Add<Paroxe.SuperCalendar.Calendar>(tab, "To");
-        filter.selectListTransform = Go(tab, "Vets").transform;
+        filter.selectListTransform = Child(tab, "Vets").transform;
         GameObject select = Host.Prefab("VetoSelect", typeof(RectTransform), typeof(Image), typeof(VetoSelect));
         filter.selectPrefab = select.GetComponent<VetoSelect>();
         filter.selectPrefab.vetName = Text(select, "Name");
         filter.selectPrefab.displayer = Displayer(select);
-        filter.selectPrefab.tick = Go(select, "Tick");
+        filter.selectPrefab.tick = Child(select, "Tick");
         Button(tab, "Filtrer", history.Refresh);
     }
 
@@ -199,14 +181,14 @@ public class ClinicDashboardTests
         InterfaceManager manager = App.Load(false, "FirstPanel");
         GameObject panel = manager.truePanel.gameObject;
         DashboardMenu menu = Add<DashboardMenu>(panel, "DashboardMenu");
-        menu.dashboardContent = Go(panel, "DashboardContent").transform;
+        menu.dashboardContent = Child(panel, "DashboardContent").transform;
         Action<GameObject>[] contents = { ConsultationsTab, TarifsTab, ClientsTab, HistoryTab, AccountTab };
         for (int i = 0; i < Tabs.Length; i++)
         {
             DashboardButton button = Add<DashboardButton>(menu.gameObject, Tabs[i]);
             button.gameObject.AddComponent<Button>().onClick.AddListener(button.Callback);
-            button.isSelectedObject = Go(button.gameObject, "Selected");
-            contents[i](Go(menu.dashboardContent.gameObject, Tabs[i]));
+            button.isSelectedObject = Child(button.gameObject, "Selected");
+            contents[i](Child(menu.dashboardContent.gameObject, Tabs[i]));
             menu.dashboardContent.GetChild(i).gameObject.SetActive(i == 0);
         }
         App.LogIn(manager, email, password);

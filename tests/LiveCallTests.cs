@@ -8,6 +8,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.UI.ProceduralImage;
 using Xunit;
+using static Scene;
 
 /// <summary>
 /// L1-L6: the live consultation, started from a scheduled consultation's card on the clinic's
@@ -15,13 +16,6 @@ using Xunit;
 /// </summary>
 public class LiveCallTests
 {
-    static GameObject Go(GameObject parent, string name, params System.Type[] types) =>
-        Host.Child(parent, name, new[] { typeof(RectTransform) }.Concat(types).ToArray());
-
-    static T Add<T>(GameObject parent, string name) where T : Component => Go(parent, name, typeof(T)).GetComponent<T>();
-
-    static TMP_Text Text(GameObject parent, string name) => Add<TextMeshProUGUI>(parent, name);
-
     static GameObject Named(Component root, string name) =>
         root.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
 
@@ -42,17 +36,17 @@ public class LiveCallTests
     {
         RDVCard card = CardPrefab();
         card.ownerTextObject = Text(card.gameObject, "Owner");
-        Go(card.gameObject, "Start", typeof(Image), typeof(Button));
+        Child(card.gameObject, "Start", typeof(Image), typeof(Button));
         var lister = Add<ClinicConsultationLister>(manager.truePanel.gameObject, "Dashboard");
         lister.futureRDVPrefab = lister.RDVrequestPrefab = card;
-        lister.futureRDVTransform = Go(lister.gameObject, "Scheduled").transform;
-        lister.RDVrequestTransform = Go(lister.gameObject, "Requests").transform;
+        lister.futureRDVTransform = Child(lister.gameObject, "Scheduled").transform;
+        lister.RDVrequestTransform = Child(lister.gameObject, "Requests").transform;
     }
 
     /// <summary>One side's call screen: the call, both videos, the camera.</summary>
     static CallApp Call(GameObject root)
     {
-        GameObject go = Go(root, "Call", typeof(GalraVoCallApp), typeof(CallAppUi), typeof(CameraGalraVo));
+        GameObject go = Child(root, "Call", typeof(GalraVoCallApp), typeof(CallAppUi), typeof(CameraGalraVo));
         var app = go.GetComponent<GalraVoCallApp>();
         app.ui = go.GetComponent<CallAppUi>();
         app.ui.app = app;
@@ -71,11 +65,11 @@ public class LiveCallTests
         live.ui = live.app.ui;
         foreach (var field in typeof(CallManager).GetFields().Where(f => f.FieldType == typeof(TMP_Text)))
             field.SetValue(live, Text(panel, field.Name));
-        live.loader = Go(panel, "Loader", typeof(Image));
-        live.startButton = Go(panel, "Start", typeof(Image), typeof(Button)).GetComponent<Button>();
+        live.loader = Child(panel, "Loader", typeof(Image));
+        live.startButton = Child(panel, "Start", typeof(Image), typeof(Button)).GetComponent<Button>();
         live.startButton.interactable = false;
         live.startButton.onClick.AddListener(live.HideLoader);
-        var hangUp = Go(panel, "HangUp", typeof(Image), typeof(Button)).GetComponent<Button>();
+        var hangUp = Child(panel, "HangUp", typeof(Image), typeof(Button)).GetComponent<Button>();
         hangUp.onClick.AddListener(live.HangUp);
         hangUp.onClick.AddListener(live.SwitchToCompteRendu);
         Roaster(panel, live.app);
@@ -84,10 +78,10 @@ public class LiveCallTests
         pointer.text = Text(pointer.gameObject, "Label");
         pointer.clickEvent = new UnityEvent();
         pointer.clickEvent.AddListener(() => ((GalraVoCallApp)Object.FindObjectOfType<CallManager>().app).SendPointer(Vector2.zero));
-        Go(panel, "Switch", typeof(Button)).GetComponent<Button>().onClick.AddListener(live.ui.cameraGalraVo.NextCamera);
+        Child(panel, "Switch", typeof(Button)).GetComponent<Button>().onClick.AddListener(live.ui.cameraGalraVo.NextCamera);
         live.hangUpEvent = new UnityEvent();
         live.hangUpEvent.AddListener(() => Named(Object.FindObjectOfType<CallManager>(), "Report").SetActive(true));
-        Go(panel, "Report", typeof(Image)).SetActive(false);
+        Child(panel, "Report", typeof(Image)).SetActive(false);
         return panel.GetComponent<CustomPanel>();
     }
 
@@ -97,7 +91,7 @@ public class LiveCallTests
         TakenPicture picture = Host.Prefab("Picture", typeof(RectTransform), typeof(RawImage), typeof(TakenPicture)).GetComponent<TakenPicture>();
         picture.rawImage = picture.GetComponent<RawImage>();
         picture.contourImage = Add<ProceduralImage>(picture.gameObject, "Contour");
-        picture.tick = Go(picture.gameObject, "Tick", typeof(Image));
+        picture.tick = Child(picture.gameObject, "Tick", typeof(Image));
         picture.tick.SetActive(false);
         var roaster = Add<PicturesRoaster>(panel, "Roaster");
         roaster.roasterTransform = roaster.transform;
@@ -126,17 +120,17 @@ public class LiveCallTests
     /// <summary>The video library, hidden until asked for, with its thumbnails' prefab and the player beside it.</summary>
     static VideoLibrary Library(GameObject root, CallApp app, bool local)
     {
-        GameObject go = Go(root, "Library");
+        GameObject go = Child(root, "Library");
         go.SetActive(false);
         var library = go.AddComponent<VideoLibrary>();
         VideoThumbnail thumbnail = Host.Prefab("Thumbnail", typeof(RectTransform), typeof(RawImage), typeof(VideoThumbnail)).GetComponent<VideoThumbnail>();
         thumbnail.rawImage = thumbnail.GetComponent<RawImage>();
         thumbnail.text = Text(thumbnail.gameObject, "Title");
         thumbnail.contourImage = Add<ProceduralImage>(thumbnail.gameObject, "Contour");
-        thumbnail.obscur = Go(thumbnail.gameObject, "Obscur");
+        thumbnail.obscur = Child(thumbnail.gameObject, "Obscur");
         library.thumbnailPrefab = thumbnail;
-        library.videosObjectChien = Go(go, "Chien");
-        library.videosObjectChat = Go(go, "Chat");
+        library.videosObjectChien = Child(go, "Chien");
+        library.videosObjectChat = Child(go, "Chat");
         library.videosTransformChien = library.videosObjectChien.transform;
         library.videosTransformChat = library.videosObjectChat.transform;
         library.buttonSelectorChien = Add<Button>(go, "SelectChien");
@@ -228,7 +222,7 @@ public class LiveCallTests
         var lister = Add<ConsultationLister>(home, "Upcoming");
         lister.prefab = CardPrefab();
         lister.nextConsult = Card(Add<RDVCard>(home, "Next"));
-        lister.startConsultButton = Go(home, "Join", typeof(Image), typeof(Button)).GetComponent<Button>();
+        lister.startConsultButton = Child(home, "Join", typeof(Image), typeof(Button)).GetComponent<Button>();
         App.LogIn(manager, "proprietaire@vetconsult.example", "motdepasse3");
         App.Show(manager, "TruePanel");
         CustomPanel livePanel = LivePanel();

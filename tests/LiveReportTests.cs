@@ -9,6 +9,7 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Scene;
 
 /// <summary>The inspector's GameObject.SetActive(true), bound to its object as Instantiate needs.</summary>
 static class Inspector
@@ -21,16 +22,6 @@ public class LiveReportTests
 {
     static CustomPanel live;
     static string data => Application.persistentDataPath;
-
-    static T Add<T>(GameObject parent, string name, params Type[] more) where T : Component =>
-        Host.Child(parent, name, new[] { typeof(RectTransform), typeof(T) }.Concat(more).ToArray()).GetComponent<T>();
-
-    static TMP_Text Text(GameObject parent, string name, string text = "")
-    {
-        TMP_Text label = Add<TextMeshProUGUI>(parent, name);
-        label.text = text;
-        return label;
-    }
 
     static void Button(GameObject parent, string name, UnityAction click) =>
         Add<Button>(parent, name, typeof(Image)).onClick.AddListener(click);

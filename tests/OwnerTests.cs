@@ -5,6 +5,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Scene;
 
 /// <summary>
 /// O1-O6: the owner app's screens, built as the scene holds them, after an owner login against
@@ -15,23 +16,16 @@ public class OwnerTests
     const string Owner = "proprietaire@vetconsult.example", OneAnimal = "un.animal@vetconsult.example",
         Clinic = " <b>Votre clinique :</b> Clinique Vétérinaire des Tilleuls. <b>Tarif :</b> ";
 
-    static GameObject Go(GameObject parent, string name, params System.Type[] types) =>
-        Host.Child(parent, name, new[] { typeof(RectTransform) }.Concat(types).ToArray());
-
-    static T Child<T>(GameObject parent, string name) where T : Component => Go(parent, name, typeof(T)).GetComponent<T>();
-
-    static TMP_Text Text(GameObject parent, string name) => Child<TextMeshProUGUI>(parent, name);
-
     static GameObject Mark(GameObject parent)
     {
-        var mark = Go(parent, "Selected", typeof(Image));
+        var mark = Child(parent, "Selected", typeof(Image));
         mark.SetActive(false);
         return mark;
     }
 
     static ImageDisplayer Displayer(GameObject parent)
     {
-        var displayer = Go(parent, "Picture", typeof(RawImage), typeof(ImageDisplayer)).GetComponent<ImageDisplayer>();
+        var displayer = Child(parent, "Picture", typeof(RawImage), typeof(ImageDisplayer)).GetComponent<ImageDisplayer>();
         displayer.image = displayer.GetComponent<RawImage>();
         return displayer;
     }
@@ -41,8 +35,8 @@ public class OwnerTests
 
     static Button Button(GameObject parent, string name, UnityEngine.Events.UnityAction click)
     {
-        var button = Child<Button>(parent, name);
-        Child<TextMeshProUGUI>(button.gameObject, "Text");
+        var button = Add<Button>(parent, name);
+        Add<TextMeshProUGUI>(button.gameObject, "Text");
         button.onClick.AddListener(click);
         return button;
     }
@@ -60,7 +54,7 @@ public class OwnerTests
 
     static AnimalsLister Lister(GameObject parent)
     {
-        var lister = Child<AnimalsLister>(parent, "Animals");
+        var lister = Add<AnimalsLister>(parent, "Animals");
         lister.prefab = AnimalIcon(Host.Prefab("AnimalIcon", typeof(RectTransform), typeof(Button), typeof(AnimalIcon)));
         lister.selectCallback = new UnityEngine.Events.UnityEvent();
         return lister;
@@ -124,12 +118,12 @@ public class OwnerTests
         var schedule = panel.GetComponent<ScheduleConsultation>();
         schedule.animalsLister = Lister(panel.gameObject);
         schedule.animalsLister.selectCallback.AddListener(schedule.UpdateView);
-        schedule.typeLister = Child<RDVTypeLister>(panel.gameObject, "Types");
+        schedule.typeLister = Add<RDVTypeLister>(panel.gameObject, "Types");
         schedule.typeLister.selectCallback = new UnityEngine.Events.UnityEvent();
         schedule.typeLister.selectCallback.AddListener(schedule.UpdateView);
         foreach (string type in new[] { "CONSLT", "POSTOP", "PREVNT", "URGNCY" })
         {
-            var icon = Go(schedule.typeLister.gameObject, type, typeof(Button), typeof(Icon)).GetComponent<Icon>();
+            var icon = Child(schedule.typeLister.gameObject, type, typeof(Button), typeof(Icon)).GetComponent<Icon>();
             icon.Value = type;
             icon.selectObject = Mark(icon.gameObject);
         }
@@ -204,7 +198,7 @@ public class OwnerTests
     {
         var card = go.GetComponent<RDVCard>();
         (card.dateTextObject, card.typeTextObject, card.vetTextObject, card.clinicTextObject, card.priceTextObject) = (Text(go, "Date"), Text(go, "Type"), Text(go, "Vet"), Text(go, "Clinic"), Text(go, "Price"));
-        card.icon = AnimalIcon(Go(go, "Icon", typeof(Button), typeof(AnimalIcon)));
+        card.icon = AnimalIcon(Child(go, "Icon", typeof(Button), typeof(AnimalIcon)));
         card.cancelButton = Button(go, "Cancel", card.CancelAppointment).gameObject;
         return card;
     }
@@ -216,10 +210,10 @@ public class OwnerTests
     static ConsultationLister Upcoming(string email, string password)
     {
         var panel = Panel("Upcoming");
-        var lister = Child<ConsultationLister>(panel.gameObject, "List");
+        var lister = Add<ConsultationLister>(panel.gameObject, "List");
         lister.prefab = CardPrefab();
-        lister.nextConsult = Card(Go(panel.gameObject, "Next", typeof(RDVCard)));
-        lister.startConsultButton = Child<Button>(panel.gameObject, "Start");
+        lister.nextConsult = Card(Child(panel.gameObject, "Next", typeof(RDVCard)));
+        lister.startConsultButton = Add<Button>(panel.gameObject, "Start");
         return Open(panel, email, password).GetComponentInChildren<ConsultationLister>();
     }
 
@@ -254,19 +248,12 @@ public class OwnerTests
         App.FreshStart();
         var panel = Panel("History", typeof(ConsultationsHistory));
         var history = panel.GetComponent<ConsultationsHistory>();
-        history.pastConsultations = Go(panel.gameObject, "Past").transform;
-        history.futureConsultations = Go(panel.gameObject, "Future").transform;
+        history.pastConsultations = Child(panel.gameObject, "Past").transform;
+        history.futureConsultations = Child(panel.gameObject, "Future").transform;
         history.pastConsultationPrefab = history.futureConsultationPrefab = CardPrefab();
         history = Open(panel).GetComponentInChildren<ConsultationsHistory>();
         Assert.Equal(new[] { 107, 105 }, Ids(history.pastConsultations));
         Assert.Equal(new[] { 109, 104, 102, 100 }, Ids(history.futureConsultations));
-    }
-
-    static TMP_InputField Input(GameObject parent, string name)
-    {
-        var input = Child<TMP_InputField>(parent, name);
-        input.textComponent = Child<TextMeshProUGUI>(input.gameObject, "Text");
-        return input;
     }
 
     [Fact]

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Scene;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -13,9 +14,6 @@ using Xunit;
 /// </summary>
 public class ReportFieldsTests
 {
-    static T Child<T>(GameObject parent, string name) where T : Component =>
-        Host.Child(parent, name, typeof(RectTransform), typeof(T)).GetComponent<T>();
-
     static string[] Shown(Transform list) =>
         list.GetComponentsInChildren<AutoCompleteEntry>().Select(e => e.text.text).ToArray();
 
@@ -25,35 +23,35 @@ public class ReportFieldsTests
     internal static GameObject MotifsPrefab(string suggestions, string name = "Motifs")
     {
         GameObject entry = Host.Prefab("Entry", typeof(RectTransform), typeof(Image), typeof(AutoCompleteEntry));
-        entry.GetComponent<AutoCompleteEntry>().text = Child<TextMeshProUGUI>(entry, "Text");
+        entry.GetComponent<AutoCompleteEntry>().text = Add<TextMeshProUGUI>(entry, "Text");
 
         GameObject category = Host.Prefab("Category", typeof(RectTransform), typeof(Image), typeof(CategoryEntry));
         var categoryEntry = category.GetComponent<CategoryEntry>();
-        categoryEntry.text = Child<TextMeshProUGUI>(category, "Text");
-        categoryEntry.viewport = Host.Child(category, "Viewport", typeof(RectTransform));
+        categoryEntry.text = Add<TextMeshProUGUI>(category, "Text");
+        categoryEntry.viewport = Child(category, "Viewport");
         categoryEntry.viewport.SetActive(false);
-        categoryEntry.listTransform = Host.Child(categoryEntry.viewport, "List", typeof(RectTransform)).transform;
+        categoryEntry.listTransform = Child(categoryEntry.viewport, "List").transform;
         categoryEntry.prefabEntry = entry;
 
         GameObject selected = Host.Prefab("Selected", typeof(RectTransform), typeof(SelectedEntry));
-        Child<Button>(selected, "Remove");
-        Child<TextMeshProUGUI>(selected, "Label");
+        Add<Button>(selected, "Remove");
+        Add<TextMeshProUGUI>(selected, "Label");
 
         GameObject field = Host.Prefab(name, typeof(RectTransform), typeof(Autocomplete), typeof(DisplayedList));
         var autocomplete = field.GetComponent<Autocomplete>();
         autocomplete.prefabEntry = entry;
         autocomplete.prefabCategory = category;
-        autocomplete.viewport = Child<ScrollRect>(field, "Viewport").GetComponent<RectTransform>();
-        autocomplete.listTransform = Host.Child(autocomplete.viewport.gameObject, "List", typeof(RectTransform)).transform;
+        autocomplete.viewport = Add<ScrollRect>(field, "Viewport").GetComponent<RectTransform>();
+        autocomplete.listTransform = Child(autocomplete.viewport.gameObject, "List").transform;
         autocomplete.textAsset = new TextAsset(suggestions);
-        autocomplete.inputField = Child<TMP_InputField>(field, "Input");
+        autocomplete.inputField = Add<TMP_InputField>(field, "Input");
         autocomplete.inputField.onValueChanged.AddListener(autocomplete.TextChanged);
         autocomplete.minLength = 2;
         autocomplete.maxChildrenCount = 8;
 
         var list = field.GetComponent<DisplayedList>();
-        list.expandedList = Host.Child(field, "Expanded", typeof(RectTransform));
-        list.expansionStatusIndicator = Child<TextMeshProUGUI>(field, "Indicator");
+        list.expandedList = Child(field, "Expanded");
+        list.expansionStatusIndicator = Add<TextMeshProUGUI>(field, "Indicator");
         list.layoutToRefresh = field.GetComponent<RectTransform>();
         list.templatePrefab = selected;
         return field;
@@ -105,16 +103,16 @@ public class ReportFieldsTests
     static CompteRenduSaver ReportPrefab(bool load)
     {
         var action = Host.Prefab("Action", typeof(RectTransform), typeof(CATentry)).GetComponent<CATentry>();
-        action.text = Child<TextMeshProUGUI>(action.gameObject, "Text");
-        Child<Button>(action.gameObject, "Remove").onClick.AddListener(action.RequestDelete);
+        action.text = Add<TextMeshProUGUI>(action.gameObject, "Text");
+        Add<Button>(action.gameObject, "Remove").onClick.AddListener(action.RequestDelete);
         GameObject report = Host.Prefab("Report", typeof(RectTransform), typeof(CompteRenduSaver), typeof(CATManager), typeof(PicturesRoaster));
         var saver = report.GetComponent<CompteRenduSaver>();
         saver.loadOnAwake = load;
-        saver.examenText = Child<TMP_InputField>(report, "Examen");
-        saver.diagnosticText = Child<TMP_InputField>(report, "Diagnostic");
-        saver.recommendationsText = Child<TMP_InputField>(report, "Recommandations");
+        saver.examenText = Add<TMP_InputField>(report, "Examen");
+        saver.diagnosticText = Add<TMP_InputField>(report, "Diagnostic");
+        saver.recommendationsText = Add<TMP_InputField>(report, "Recommandations");
         var cat = saver.catManager = report.GetComponent<CATManager>();
-        cat.dropdown = Child<TMP_Dropdown>(report, "Dropdown");
+        cat.dropdown = Add<TMP_Dropdown>(report, "Dropdown");
         cat.dropdown.options = new[] { "Conduite à tenir", "Repos", "Radiographie" }.Select(t => new TMP_Dropdown.OptionData(t)).ToList();
         cat.dropdown.onValueChanged.AddListener(cat.AddEntry);
         cat.entriesTransform = report.transform;

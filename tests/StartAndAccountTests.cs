@@ -62,10 +62,8 @@ public class StartAndAccountTests
 
     static BaseRequestInterface ResetForm<T>(InterfaceManager manager, string email) where T : BaseRequestInterface
     {
-        GameObject go = Host.Child(manager.gameObject, "ResetPassword", typeof(RectTransform), typeof(T));
-        GameObject input = Host.Child(go, "email", typeof(RectTransform), typeof(TMP_InputField));
-        var form = go.GetComponent<T>();
-        form.inputsKeys["email"] = input.GetComponent<TMP_InputField>();
+        var form = Scene.Add<T>(manager.gameObject, "ResetPassword");
+        form.inputsKeys["email"] = Scene.Input(form.gameObject, "email");
         form.inputsKeys["email"].text = email;
         form.Submit();
         Host.RunUntilIdle();
