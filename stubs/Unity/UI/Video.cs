@@ -55,7 +55,7 @@ namespace UnityEngine.Video
             double length = clip != null
                 ? clip.length
                 : double.Parse(Environment.GetEnvironmentVariable("UNITY_VIDEO_LENGTH") ?? "10", CultureInfo.InvariantCulture);
-            if (Time.time - startTime < length)
+            if (Time.time < startTime + (float)length)
                 return;
             Stop();
             loopPointReached?.Invoke(this);
