@@ -5,7 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// What the tests share: a fresh API stand-in on loopback (on the one port RequestsManager was
-/// pointed at), fresh saved data, and the scene root the start builds.
+/// pointed at), fresh saved data, the scene root the start builds, and the picture objects
+/// several screens hold.
 /// </summary>
 static class App
 {
@@ -74,5 +75,21 @@ static class App
         LogIn(manager, email, password);
         Show(manager, "TruePanel");
         return manager;
+    }
+
+    /// <summary>A picture (RawImage) shown through an ImageDisplayer, under the parent.</summary>
+    public static ImageDisplayer Displayer(GameObject parent)
+    {
+        ImageDisplayer displayer = Scene.Add<ImageDisplayer>(parent, "Picture", typeof(UnityEngine.UI.RawImage));
+        displayer.image = displayer.GetComponent<UnityEngine.UI.RawImage>();
+        return displayer;
+    }
+
+    /// <summary>Gives an animal's icon its name and its picture.</summary>
+    public static AnimalIcon Icon(AnimalIcon icon)
+    {
+        icon.name = Scene.Text(icon.gameObject, "Name");
+        icon.displayer = Displayer(icon.gameObject);
+        return icon;
     }
 }

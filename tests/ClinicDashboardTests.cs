@@ -40,13 +40,6 @@ public class ClinicDashboardTests
         return dropdown;
     }
 
-    static ImageDisplayer Displayer(GameObject parent)
-    {
-        ImageDisplayer displayer = Child(parent, "Picture", typeof(RawImage), typeof(ImageDisplayer)).GetComponent<ImageDisplayer>();
-        displayer.image = displayer.GetComponent<RawImage>();
-        return displayer;
-    }
-
     /// <summary>A consultation card: a prefab when parent is null.</summary>
     static RDVCard Card(GameObject parent, string name)
     {
@@ -54,9 +47,7 @@ public class ClinicDashboardTests
         RDVCard card = go.GetComponent<RDVCard>();
         foreach (string text in new[] { "type", "date", "vet", "clinic", "price", "owner", "ownerPhone" })
             typeof(RDVCard).GetField(text + "TextObject").SetValue(card, Text(go, text));
-        card.icon = Add<AnimalIcon>(go, "Animal");
-        card.icon.name = Text(card.icon.gameObject, "Name");
-        card.icon.displayer = Displayer(card.icon.gameObject);
+        card.icon = App.Icon(Add<AnimalIcon>(go, "Animal"));
         card.refundGameObject = Child(go, "Refund");
         card.cancelButton = Button(go, "Cancel", card.CancelAppointment);
         Button(go, "Report", card.OpenCR);
@@ -151,7 +142,7 @@ public class ClinicDashboardTests
         GameObject select = Host.Prefab("VetoSelect", typeof(RectTransform), typeof(Image), typeof(VetoSelect));
         filter.selectPrefab = select.GetComponent<VetoSelect>();
         filter.selectPrefab.vetName = Text(select, "Name");
-        filter.selectPrefab.displayer = Displayer(select);
+        filter.selectPrefab.displayer = App.Displayer(select);
         filter.selectPrefab.tick = Child(select, "Tick");
         Button(tab, "Filtrer", history.Refresh);
     }

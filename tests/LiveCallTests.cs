@@ -22,10 +22,7 @@ public class LiveCallTests
     /// <summary>A consultation's card with its animal icon.</summary>
     static RDVCard Card(RDVCard card)
     {
-        card.icon = Add<AnimalIcon>(card.gameObject, "Icon");
-        card.icon.name = Text(card.icon.gameObject, "Name");
-        card.icon.displayer = Add<ImageDisplayer>(card.icon.gameObject, "Photo");
-        card.icon.displayer.image = card.icon.displayer.gameObject.AddComponent<RawImage>();
+        card.icon = App.Icon(Add<AnimalIcon>(card.gameObject, "Icon"));
         return card;
     }
 

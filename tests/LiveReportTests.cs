@@ -104,10 +104,7 @@ public class LiveReportTests
     static RDVCard CardPrefab()
     {
         var card = Host.Prefab("Card", typeof(RectTransform), typeof(RDVCard)).GetComponent<RDVCard>();
-        card.icon = Add<AnimalIcon>(card.gameObject, "Animal", typeof(RawImage), typeof(ImageDisplayer));
-        card.icon.name = Text(card.icon.gameObject, "Name");
-        card.icon.displayer = card.icon.GetComponent<ImageDisplayer>();
-        card.icon.displayer.image = card.icon.GetComponent<RawImage>();
+        card.icon = App.Icon(Add<AnimalIcon>(card.gameObject, "Animal"));
         card.editGameObject = Text(card.gameObject, "Edit").gameObject;
         card.startText = Text(card.gameObject, "Start");
         Button(card.gameObject, "Report", card.OpenCR);

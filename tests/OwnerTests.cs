@@ -23,13 +23,6 @@ public class OwnerTests
         return mark;
     }
 
-    static ImageDisplayer Displayer(GameObject parent)
-    {
-        var displayer = Child(parent, "Picture", typeof(RawImage), typeof(ImageDisplayer)).GetComponent<ImageDisplayer>();
-        displayer.image = displayer.GetComponent<RawImage>();
-        return displayer;
-    }
-
     static CustomPanel Panel(string name, params System.Type[] types) =>
         Host.Prefab(name, new[] { typeof(RectTransform), typeof(Image), typeof(CustomPanel) }.Concat(types).ToArray()).GetComponent<CustomPanel>();
 
@@ -44,9 +37,7 @@ public class OwnerTests
     /// <summary>An animal's icon: its name, its picture, its selection mark; a click selects it.</summary>
     static AnimalIcon AnimalIcon(GameObject go)
     {
-        var icon = go.GetComponent<AnimalIcon>();
-        icon.name = Text(go, "Name");
-        icon.displayer = Displayer(go);
+        var icon = App.Icon(go.GetComponent<AnimalIcon>());
         icon.selectObject = Mark(go);
         go.GetComponent<Button>().onClick.AddListener(icon.OnSelected);
         return icon;
@@ -285,7 +276,7 @@ public class OwnerTests
         File.WriteAllBytes(Path.Combine(gallery, "photo.png"), new Texture2D(3, 2).EncodeToPNG());
         var panel = Panel("Photo", typeof(AndroidImageLoader));
         var loader = panel.GetComponent<AndroidImageLoader>();
-        loader.displayer = Displayer(panel.gameObject);
+        loader.displayer = App.Displayer(panel.gameObject);
         Button(panel.gameObject, "Pick", loader.AskForImage);
         var manager = Open(panel);
         var pick = manager.panelsTransform.GetComponentInChildren<Button>();
