@@ -19,11 +19,14 @@ static class App
         Environment.SetEnvironmentVariable("PATH", stubs + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
     }
 
-    /// <summary>What stubs/xdg-open was asked to open since the last FreshStart, one a line.</summary>
-    public static string[] Opened()
+    /// <summary>What stubs/xdg-open was asked to open since the last FreshStart, one a line, once there are
+    /// that many (the opener runs as its own process), or after 5 s.</summary>
+    public static string[] Opened(int count)
     {
         string log = Environment.GetEnvironmentVariable("XDG_OPEN_LOG");
-        return File.Exists(log) ? File.ReadAllLines(log) : new string[0];
+        string[] Lines() => File.Exists(log) ? File.ReadAllLines(log) : new string[0];
+        System.Threading.SpinWait.SpinUntil(() => Lines().Length >= count, 5000);
+        return Lines();
     }
 
     /// <summary>Ends the previous test's work and scene, then starts the stand-in anew from its seed.</summary>

@@ -448,8 +448,8 @@ public class ClinicDashboardTests
         Click(card, "Report");
         Click(card, "Prescription");
         string data = Application.persistentDataPath;
-        System.Threading.SpinWait.SpinUntil(() => App.Opened().Length == 2, 5000);
-        Assert.Equal(new[] { data + "/Compte-rendu GV-000107.pdf", data + "/Ordonnance GV-000107.pdf" }, App.Opened());
-        Assert.Contains("(Repos strict 10 jours)", System.IO.File.ReadAllText(App.Opened()[1], System.Text.Encoding.Latin1));
+        string[] opened = App.Opened(2);
+        Assert.Equal(new[] { data + "/Compte-rendu GV-000107.pdf", data + "/Ordonnance GV-000107.pdf" }, opened);
+        Assert.Contains("(Repos strict 10 jours)", System.IO.File.ReadAllText(opened[1], System.Text.Encoding.Latin1));
     }
 }

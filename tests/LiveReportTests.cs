@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -149,12 +148,6 @@ public class LiveReportTests
         return crm;
     }
 
-    static string[] Opened(int count)
-    {
-        SpinWait.SpinUntil(() => App.Opened().Length >= count, 5000);
-        return App.Opened();
-    }
-
     static string Pdf(string name) => File.ReadAllText(Path.Combine(data, name), System.Text.Encoding.Latin1);
 
     [Fact]
@@ -169,7 +162,7 @@ public class LiveReportTests
         Typed(report);
         Click(report, "ReportPreview");
         Click(report, "PrescriptionPreview");
-        Assert.Equal(new[] { data + "/report.pdf", data + "/prescription.pdf" }, Opened(2));
+        Assert.Equal(new[] { data + "/report.pdf", data + "/prescription.pdf" }, App.Opened(2));
         Assert.Contains("(Repos|repos.mp4)", Pdf("report.pdf"));
         Assert.Contains("(Nettoyage) Tj T*\n(Gouttes)", Pdf("prescription.pdf"));
 
@@ -200,7 +193,7 @@ public class LiveReportTests
         roaster.GetComponentsInChildren<TakenPicture>()[1].tick.SetActive(true);
         Click(crm, "OpenCR");
 
-        Assert.Equal(new[] { assets + "/CR.html", assets + "/Ordonnance.html" }, Opened(2));
+        Assert.Equal(new[] { assets + "/CR.html", assets + "/Ordonnance.html" }, App.Opened(2));
         Assert.Equal(photo.EncodeToPNG(), File.ReadAllBytes(assets + "/0.png"));
         Assert.False(File.Exists(assets + "/1.png"));
         Assert.Contains("\"motifPrecision\":\"Oreille gauche\",\"examenClinique\":\"Conduit auditif rouge\"", File.ReadAllText(assets + "/config.json"));
@@ -213,7 +206,7 @@ public class LiveReportTests
         CompteRenduManager crm = Typed(Report(LoggedIn(), 106));
         crm.GetOrdo();
         Host.RunUntilIdle();
-        Assert.Equal(new[] { data + "/prescription.pdf" }, Opened(1));
+        Assert.Equal(new[] { data + "/prescription.pdf" }, App.Opened(1));
         Assert.Contains($"(Date : {crm.startDate:s})", Pdf("prescription.pdf"));
         Assert.Contains("(Nettoyage)", Pdf("prescription.pdf"));
     }
