@@ -14,7 +14,7 @@ public class EditVeterinaire : BasePatchInterface
 
     protected override void SubmitData(JSONObject data)
     {
-        GalraVoRequests.EditVet(currentVet.id, data, SuccessCallback, FailureCallback);
+        GalraVoRequests.EditVet(currentVet.id, data, (x) => ClinicManager.Instance.LoadVetsData(() => SuccessCallback(x)), FailureCallback);
     }
     public void FeedFields(Veterinary veterinaryData)
     {

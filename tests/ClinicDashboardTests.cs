@@ -324,6 +324,12 @@ public class ClinicDashboardTests
         Click(popUp.editForm, "Submit");
         Assert.Equal(new[] { "Hugues", "Bernard-Roux", "75-20345" }, fields.Select(f => (string)store.Vets[4][f]));
         Assert.False(popUp.gameObject.activeSelf);
+
+        popUp.Activate(ClinicManager.Instance.GetVets().Single(v => v.id == 4), false);
+        Assert.Equal(new[] { "Hugues", "Bernard-Roux", "75-20345" }, fields.Select(f => popUp.editForm.inputsKeys[f].text));
+        popUp.editForm.inputsKeys["firstname"].text = "Hugo";
+        Click(popUp.editForm, "Submit");
+        Assert.Equal("Hugo", (string)store.Vets[4]["firstname"]);
     }
 
     [Fact]
