@@ -42,6 +42,7 @@ public class EditClinic : BasePatchInterface
         // reflects the saved values.
         ClinicManager.Instance.ReloadClinic(() =>
         {
+            valueKeys = ClinicManager.Instance.GetInformationsDictionary();
             base.SuccessCallback();
             InterfaceManager.Instance.RequestModal("Vos modifications ont bien été enregistrées.", null, null, "OK", "Valider");
         });

@@ -358,6 +358,12 @@ public class ClinicDashboardTests
         Assert.Equal("Clinique des Tilleuls", ClinicManager.Instance.GetClinicName());
         Assert.True(manager.genericPopUp.gameObject.activeSelf);
         Assert.Equal("Vos modifications ont bien été enregistrées.", manager.genericPopUp.titleTextObject.text);
+
+        edit.inputsKeys["name"].text = "Clinique Vétérinaire des Tilleuls";
+        Click(tab, "Enregistrer");
+        confirm.pw1.text = confirm.pw2.text = "motdepasse1";
+        Click(confirm, "Confirmer");
+        Assert.Equal("Clinique Vétérinaire des Tilleuls", (string)store.Clinics[1]["name"]);
     }
 
     [Fact]
