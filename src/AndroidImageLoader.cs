@@ -28,6 +28,7 @@ public class AndroidImageLoader : MonoBehaviour
         if (error != null)
         {
             NativeUI.Alert("Load Image", "Error: " + error);
+            InterfaceManager.Instance.ShowLoadingScreen(false);
             return;
         }
 
@@ -52,7 +53,7 @@ public class AndroidImageLoader : MonoBehaviour
         // Only the first picked item is loaded, even if several are returned.
         if (result != null)
         {
-            // Shown before loading starts; UpdateDisplayImage hides it once a texture arrives.
+            // Shown before loading starts; hidden once a texture arrives or the load fails.
             InterfaceManager.Instance.ShowLoadingScreen(true);
             result[0].LoadImage(LoadImageCallback, -1);
         }

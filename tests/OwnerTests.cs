@@ -285,6 +285,11 @@ public class OwnerTests
         var picture = manager.GetComponentInChildren<RawImage>().texture;
         Assert.Equal((3, 2, false), (picture.width, picture.height, manager.loadingModal.activeSelf));
 
+        File.WriteAllText(Path.Combine(gallery, "photo.png"), "not a picture");
+        pick.onClick.Invoke();
+        Host.RunUntilIdle();
+        Assert.False(manager.loadingModal.activeSelf);
+
         File.Delete(Path.Combine(gallery, "photo.png"));
         pick.onClick.Invoke();
         Host.RunUntilIdle();
