@@ -174,7 +174,7 @@ public class OwnerTests
         Assert.EndsWith("Mimi. <b>Type de consultation :</b> Urgence." + Clinic + "60.00€. Procéder au paiement", Texts(Current(manager)));
         pay.onClick.Invoke();
         Host.RunUntilIdle();
-        Assert.Equal("Paiement échoué pour raison : 402 - Paiement refusé", manager.genericPopUp.titleTextObject.text);
+        Assert.Equal(("Paiement échoué pour raison : 402 - Paiement refusé", false), (manager.genericPopUp.titleTextObject.text, manager.loadingModal.activeSelf));
         Assert.Equal("URGNCY 21 50 true", Row(store, 112));
 
         // The answer to the second try comes on the next frame: the test pays before the page loads.
@@ -182,7 +182,7 @@ public class OwnerTests
         Assert.True(SpinWait.SpinUntil(() => { lock (store.Sync) return store.Consultations.ContainsKey(113); }, 5000));
         store.MarkPaid(113);
         App.Show(manager, "ConsultOK");
-        Assert.Equal("URGNCY 21 50 ", Row(store, 113));
+        Assert.Equal(("URGNCY 21 50 ", false), (Row(store, 113), manager.loadingModal.activeSelf));
     }
 
     static RDVCard Card(GameObject go)

@@ -2,6 +2,7 @@
 // calls of GalraVoRequests, OwnerRequests, the payment page and the demo prescription on
 // 127.0.0.1 from a Store filled from seed.json.
 using System.Globalization;
+using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Encodings.Web;
@@ -270,9 +271,11 @@ public class ApiServer : IDisposable
             return Ok(s.ConsultJson(r.Row));
         });
         Map("DELETE", "consultations/{id}", true, r => Stamp(r.Row, "canceledAt"));
-        Map("GET", "consultations/{id}/payment", true, r => Results.Redirect(s.Paid.Contains(r.Id)
-            ? "galravo://complete?message=" + Uri.EscapeDataString(r.Token)
-            : "galravo://error?code=402&message=" + Uri.EscapeDataString("Paiement refusé")));
+        // The payment page loads, then its refresh answers through the app's scheme, with no user.
+        Map("GET", "consultations/{id}/payment", true, r => Results.Content("<!DOCTYPE html><title>Paiement</title><meta http-equiv=\"refresh\" content=\"0; url="
+            + WebUtility.HtmlEncode(s.Paid.Contains(r.Id)
+                ? "galravo://complete?message=" + Uri.EscapeDataString(r.Token)
+                : "galravo://error?code=402&message=" + Uri.EscapeDataString("Paiement refusé")) + "\">", "text/html", Encoding.UTF8));
 
         // Live consultation and its papers
         Map("PATCH", "live/connect/{id}", true, r => r.Row["startedAt"] == null ? Stamp(r.Row, "startedAt") : Ok(s.ConsultJson(r.Row)));

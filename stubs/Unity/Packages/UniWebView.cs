@@ -1,10 +1,12 @@
 // Stand-in for the UniWebView asset-store package: a web view with no renderer. Load GETs the page
-// with the header fields set and follows http(s) redirects by hand; a redirect to a registered
-// scheme raises OnMessageReceived, a page that loads raises OnPageFinished (on the frame loop).
+// with the header fields set and follows http(s) redirects by hand; a page that loads raises
+// OnPageFinished, then follows its meta refresh if it has one; a redirect or refresh to a
+// registered scheme raises OnMessageReceived (events on the frame loop).
 using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 public enum UniWebViewTransitionEdge { None, Top, Left, Bottom, Right }
@@ -49,6 +51,7 @@ public class UniWebView : MonoBehaviour
 #pragma warning restore CS0067
 
     static readonly HttpClient client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+    static readonly Regex Refresh = new Regex("<meta\\s+http-equiv=\"refresh\"\\s+content=\"\\d+;\\s*url=([^\"]*)\"", RegexOptions.IgnoreCase);
 
     [NonSerialized]
     readonly Dictionary<string, string> headerFields = new Dictionary<string, string>();
@@ -85,21 +88,28 @@ public class UniWebView : MonoBehaviour
                 }
                 HttpResponseMessage response = await client.SendAsync(request);
                 int statusCode = (int)response.StatusCode;
+                Uri next;
                 if (statusCode >= 300 && statusCode < 400 && response.Headers.Location != null)
                 {
-                    var next = new Uri(new Uri(url), response.Headers.Location);
-                    if (urlSchemes.Contains(next.Scheme))
-                    {
-                        var message = new UniWebViewMessage(next.Host, Arguments(next.Query));
-                        PostEvent(() => OnMessageReceived?.Invoke(this, message));
-                        return;
-                    }
-                    url = next.AbsoluteUri;
-                    continue;
+                    next = new Uri(new Uri(url), response.Headers.Location);
                 }
-                string finishedUrl = url;
-                PostEvent(() => OnPageFinished?.Invoke(this, statusCode, finishedUrl));
-                return;
+                else
+                {
+                    string finishedUrl = url;
+                    PostEvent(() => OnPageFinished?.Invoke(this, statusCode, finishedUrl));
+                    // A page whose refresh points elsewhere goes there once it has loaded.
+                    Match refresh = Refresh.Match(await response.Content.ReadAsStringAsync());
+                    if (!refresh.Success)
+                        return;
+                    next = new Uri(new Uri(url), WebUtility.HtmlDecode(refresh.Groups[1].Value));
+                }
+                if (urlSchemes.Contains(next.Scheme))
+                {
+                    var message = new UniWebViewMessage(next.Host, Arguments(next.Query));
+                    PostEvent(() => OnMessageReceived?.Invoke(this, message));
+                    return;
+                }
+                url = next.AbsoluteUri;
             }
         }
         catch (Exception failure)
