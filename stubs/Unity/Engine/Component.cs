@@ -44,8 +44,6 @@ namespace UnityEngine
                 else Host.Sleep(this);
             }
         }
-
-        public bool isActiveAndEnabled => _enabled && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -61,11 +59,6 @@ namespace UnityEngine
             if (!coroutine.done) Host.coroutines.Add(coroutine);
             return coroutine;
         }
-
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine c in Host.coroutines.Where(c => c.owner == (object)this)) c.done = true;
-        }
     }
 
     public class Transform : Component, IEnumerable
@@ -75,7 +68,6 @@ namespace UnityEngine
 
         public Vector3 localScale { get; set; } = Vector3.one;
         public Vector3 position { get; set; }
-        public Vector3 localPosition { get; set; }
 
         public Transform parent
         {

@@ -17,7 +17,6 @@ namespace Byn.Awrtc
     public class MessageEventArgs : CallEventArgs
     {
         public string Content;
-        public bool Reliable;
     }
 
     public class CallEndedEventArgs : CallEventArgs
@@ -32,7 +31,6 @@ namespace Byn.Awrtc
         void Join(string room);
         void Send(string message, bool reliable = true);
         void SetMute(bool mute);
-        bool IsMute();
         void SetVolume(double volume);
     }
 
@@ -41,7 +39,6 @@ namespace Byn.Awrtc
         static readonly Dictionary<string, List<LocalCall>> rooms = new Dictionary<string, List<LocalCall>>();
 
         string room;
-        bool mute;
         bool disposed;
 
         public event CallEventHandler CallEvent;
@@ -62,17 +59,14 @@ namespace Byn.Awrtc
         public void Send(string message, bool reliable = true)
         {
             foreach (LocalCall other in Others())
-                other.Raise(new MessageEventArgs { Type = CallEventType.Message, Content = message, Reliable = reliable });
+                other.Raise(new MessageEventArgs { Type = CallEventType.Message, Content = message });
         }
 
+        /// <summary>
+        /// No media: there is no sound to mute.
+        /// </summary>
         public void SetMute(bool mute)
         {
-            this.mute = mute;
-        }
-
-        public bool IsMute()
-        {
-            return mute;
         }
 
         /// <summary>

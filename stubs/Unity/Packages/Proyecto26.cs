@@ -28,17 +28,13 @@ namespace Proyecto26
 
     public class RequestException : Exception
     {
-        public RequestException(string message, bool isHttpError, bool isNetworkError, long statusCode, string response)
+        public RequestException(string message, long statusCode, string response)
             : base(message)
         {
-            IsHttpError = isHttpError;
-            IsNetworkError = isNetworkError;
             StatusCode = statusCode;
             Response = response;
         }
 
-        public bool IsHttpError { get; }
-        public bool IsNetworkError { get; }
         public long StatusCode { get; }
         /// <summary>
         /// The body text of the failed answer.
@@ -111,13 +107,13 @@ namespace Proyecto26
                 else
                 {
                     string message = "HTTP/1.1 " + response.StatusCode + " " + answer.ReasonPhrase;
-                    var exception = new RequestException(message, true, false, response.StatusCode, response.Text);
+                    var exception = new RequestException(message, response.StatusCode, response.Text);
                     Host.Post(() => promise.Reject(exception));
                 }
             }
             catch (Exception failure)
             {
-                var exception = new RequestException(failure.Message, false, true, 0, null);
+                var exception = new RequestException(failure.Message, 0, null);
                 Host.Post(() => promise.Reject(exception));
             }
             finally

@@ -13,11 +13,6 @@ namespace UnityEngine.Events
     {
         internal List<Delegate> listeners = new List<Delegate>();
 
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
-        }
-
         /// <summary>
         /// For Instantiate: a new event of the same type with the same listeners, except that a
         /// listener whose target maps to another object (its clone) is bound to that object instead.
