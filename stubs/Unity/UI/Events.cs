@@ -39,14 +39,9 @@ namespace UnityEngine.Events
             listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            listeners.RemoveAll(listener => listener.Equals(call));
-        }
-
         public void Invoke()
         {
-            // A copy, so listeners added or removed by a listener take effect on the next Invoke.
+            // A copy, so listeners added by a listener take effect on the next Invoke.
             foreach (UnityAction call in listeners.ToArray())
             {
                 call();
@@ -59,11 +54,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            listeners.RemoveAll(listener => listener.Equals(call));
         }
 
         public void Invoke(T0 arg0)
