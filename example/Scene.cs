@@ -1,7 +1,7 @@
 // The host's part of the Unity player: builds InterfaceManager's scene root as the scene holds it
 // (canvas, panels as prefabs, error panel, pop-up, loading modal, header, return, update-required)
-// and describes what the screen stand-in shows. Its UI builders (Child, Add, Text, Input) build the
-// tests' screens too.
+// and describes what the screen stand-in shows. Its UI builders (Child, Add, Text, Input, Button)
+// build the tests' screens too.
 using System.Linq;
 using System.Text;
 using TMPro;
@@ -31,7 +31,7 @@ public static class Scene
         return input;
     }
 
-    static Button Button(GameObject parent, string name, string text, UnityEngine.Events.UnityAction click = null)
+    public static Button Button(GameObject parent, string name, string text, UnityEngine.Events.UnityAction click = null)
     {
         GameObject go = Child(parent, name, typeof(Image), typeof(Button));
         Text(go, "Text", text);

@@ -22,9 +22,6 @@ public class LiveReportTests
     static CustomPanel live;
     static string data => Application.persistentDataPath;
 
-    static void Button(GameObject parent, string name, UnityAction click) =>
-        Add<Button>(parent, name, typeof(Image)).onClick.AddListener(click);
-
     static void Click(Component root, string name)
     {
         root.GetComponentsInChildren<Button>().First(b => b.name == name).onClick.Invoke();
@@ -72,7 +69,7 @@ public class LiveReportTests
         cr.motifPrecision = Text(go, "Precision", "Oreille gauche");
         cr.diagnostique = Text(go, "Diagnostic");
         cr.informationsSup = Text(go, "Informations");
-        Button(go, "OpenCR", cr.Open);
+        Button(go, "OpenCR", "", cr.Open);
 
         var report = Add<FindCompteRenduManager>(go, "Report");
         GameObject screen = report.gameObject;
@@ -88,9 +85,9 @@ public class LiveReportTests
             radio.value = value;
             radio.activeObject = Text(radio.gameObject, "On").gameObject;
         }
-        Button(screen, "ReportPreview", report.ReportPreview);
-        Button(screen, "PrescriptionPreview", report.PrescriptionPreview);
-        Button(screen, "Finish", crm.FinishCall);
+        Button(screen, "ReportPreview", "", report.ReportPreview);
+        Button(screen, "PrescriptionPreview", "", report.PrescriptionPreview);
+        Button(screen, "Finish", "", crm.FinishCall);
         screen.SetActive(false);
 
         var call = go.GetComponent<CallManager>();
@@ -106,8 +103,8 @@ public class LiveReportTests
         card.icon = App.Icon(Add<AnimalIcon>(card.gameObject, "Animal"));
         card.editGameObject = Text(card.gameObject, "Edit").gameObject;
         card.startText = Text(card.gameObject, "Start");
-        Button(card.gameObject, "Report", card.OpenCR);
-        Button(card.gameObject, "Prescription", card.OpenOrdonnance);
+        Button(card.gameObject, "Report", "", card.OpenCR);
+        Button(card.gameObject, "Prescription", "", card.OpenOrdonnance);
         return card;
     }
 

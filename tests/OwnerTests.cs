@@ -26,14 +26,6 @@ public class OwnerTests
     static CustomPanel Panel(string name, params System.Type[] types) =>
         Host.Prefab(name, new[] { typeof(RectTransform), typeof(Image), typeof(CustomPanel) }.Concat(types).ToArray()).GetComponent<CustomPanel>();
 
-    static Button Button(GameObject parent, string name, UnityEngine.Events.UnityAction click)
-    {
-        var button = Add<Button>(parent, name);
-        Add<TextMeshProUGUI>(button.gameObject, "Text");
-        button.onClick.AddListener(click);
-        return button;
-    }
-
     /// <summary>An animal's icon: its name, its picture, its selection mark; a click selects it.</summary>
     static AnimalIcon AnimalIcon(GameObject go)
     {
@@ -98,7 +90,7 @@ public class OwnerTests
         var panel = Panel(name, typeof(ConfirmRendezVous), typeof(GalraVoPayment));
         var confirm = panel.GetComponent<ConfirmRendezVous>();
         (confirm.animalTextObject, confirm.consultationTypeTextObject, confirm.clinicTextObject, confirm.priceTextObject) = Summary(panel.gameObject);
-        confirm.button = Button(panel.gameObject, "Submit", confirm.SubmitConsultation).GetComponentInChildren<TMP_Text>();
+        confirm.button = Button(panel.gameObject, "Submit", "", confirm.SubmitConsultation).GetComponentInChildren<TMP_Text>();
         confirm.consultOKPanel = ok;
         return panel;
     }
@@ -119,7 +111,7 @@ public class OwnerTests
             icon.selectObject = Mark(icon.gameObject);
         }
         (schedule.animalTextObject, schedule.consultationTypeTextObject, schedule.clinicTextObject, schedule.priceTextObject) = Summary(panel.gameObject);
-        schedule.nextButton = Button(panel.gameObject, "Next", schedule.CheckConsultationTypeAndPrepareRequest);
+        schedule.nextButton = Button(panel.gameObject, "Next", "", schedule.CheckConsultationTypeAndPrepareRequest);
         var ok = Panel("ConsultOK");
         schedule.confirmScreen = ConfirmPanel("Confirm", ok);
         schedule.urgencyWarningScreen = ConfirmPanel("UrgencyWarning", ok);
@@ -190,7 +182,7 @@ public class OwnerTests
         var card = go.GetComponent<RDVCard>();
         (card.dateTextObject, card.typeTextObject, card.vetTextObject, card.clinicTextObject, card.priceTextObject) = (Text(go, "Date"), Text(go, "Type"), Text(go, "Vet"), Text(go, "Clinic"), Text(go, "Price"));
         card.icon = AnimalIcon(Child(go, "Icon", typeof(Button), typeof(AnimalIcon)));
-        card.cancelButton = Button(go, "Cancel", card.CancelAppointment).gameObject;
+        card.cancelButton = Button(go, "Cancel", "", card.CancelAppointment).gameObject;
         return card;
     }
 
@@ -255,7 +247,7 @@ public class OwnerTests
         var form = panel.GetComponent<EditInformations>();
         foreach (string key in new[] { "lastname", "firstname", "phone", "email" })
             form.inputsKeys[key] = Input(panel.gameObject, key);
-        Button(panel.gameObject, "Save", form.PrepareRequest);
+        Button(panel.gameObject, "Save", "", form.PrepareRequest);
         form = Open(panel).GetComponentInChildren<EditInformations>();
         Assert.Equal("Martin Claire 612345678 " + Owner, string.Join(" ", form.inputsKeys.Values.Select(i => i.text)));
         store.Owners[10]["lastname"] = "Dupont"; // changed elsewhere meanwhile: the form leaves it
@@ -277,7 +269,7 @@ public class OwnerTests
         var panel = Panel("Photo", typeof(AndroidImageLoader));
         var loader = panel.GetComponent<AndroidImageLoader>();
         loader.displayer = App.Displayer(panel.gameObject);
-        Button(panel.gameObject, "Pick", loader.AskForImage);
+        Button(panel.gameObject, "Pick", "", loader.AskForImage);
         var manager = Open(panel);
         var pick = manager.panelsTransform.GetComponentInChildren<Button>();
         pick.onClick.Invoke();
