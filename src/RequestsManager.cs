@@ -130,16 +130,19 @@ public static class RequestsManager
             ProceedQueue();
         }).Catch(err =>
         {
-            Debug.Log(((RequestException)err).StatusCode);
+            // A failure that is not a RequestException (a success callback that threw) is only
+            // logged, and the queue goes on either way.
+            RequestException requestError = err as RequestException;
+            Debug.Log(requestError?.StatusCode);
             Debug.Log("ErrorCallback Get Request");
             if (showLoading)
             {
                 InterfaceManager.Instance.ShowLoadingScreen(false);
             }
-            if (errorCallback != null)
-                errorCallback((RequestException)err);
-            Debug.Log(((RequestException)err).Message);
-            Debug.Log(((RequestException)err).Response);
+            if (errorCallback != null && requestError != null)
+                errorCallback(requestError);
+            Debug.Log(err.Message);
+            Debug.Log(requestError?.Response);
             ProceedQueue();
         });
     }

@@ -60,6 +60,17 @@ public class StartAndAccountTests
         Assert.False(PlayerPrefs.HasKey("ownerId"));
     }
 
+    [Fact]
+    public void ASuccessCallbackThatThrowsDoesNotHoldUpTheRequestsAfterIt()
+    {
+        App.FreshStart();
+        string version = null;
+        OwnerRequests.GetVersion(v => throw new System.FormatException(v));
+        OwnerRequests.GetVersion(v => version = v);
+        Host.RunUntilIdle();
+        Assert.Equal("1.0.0", version);
+    }
+
     static BaseRequestInterface ResetForm<T>(InterfaceManager manager, string email) where T : BaseRequestInterface
     {
         var form = Scene.Add<T>(manager.gameObject, "ResetPassword");
