@@ -68,9 +68,6 @@ public class InterfaceManager : MonoBehaviour
                     updateRequired.SetActive(true);
                 }
             }, Instance.ShowError);
-            // AllClear runs here without waiting for the version check, and runs a second time
-            // when the versions match, so the start-up screen can be loaded twice.
-            AllClear();
         }
         else
         {

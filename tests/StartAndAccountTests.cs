@@ -24,11 +24,11 @@ public class StartAndAccountTests
     }
 
     [Fact]
-    public void OwnerAppWhoseServerVersionDiffersShowsUpdateRequired()
+    public void OwnerAppWhoseServerVersionDiffersShowsUpdateRequiredOverTheLoadingPanel()
     {
         App.FreshStart();
         Application.version = "0.9.0";
-        InterfaceManager manager = App.Load(true, "FirstPanel");
+        InterfaceManager manager = App.Load(true, "LoadingPanel");
         Assert.True(manager.updateRequired.activeSelf);
     }
 
