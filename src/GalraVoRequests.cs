@@ -155,7 +155,7 @@ public class GalraVoRequests
 
         // The user id in the path selects the account whose password changes. The new password
         // data travels in the wrapped body.
-        RequestsManager.PatchRequest($"users/{id}/password", JSONData.ToString(), false, x =>
+        RequestsManager.PatchRequest($"users/{id}/password", JSONData.ToString(), true, x =>
         {
             var json = new JSONObject(x.Text);
             callbackSuccess?.Invoke(json);

@@ -135,7 +135,7 @@ public class ApiServer : IDisposable
             s.ResetMails.Add((string)user["email"]);
             return Ok(new JsonObject());
         });
-        Map("PATCH", "users/{id}/password", false, r =>
+        Map("PATCH", "users/{id}/password", true, r =>
         {
             if ((string)r.Row["password"] != r["oldPassword"])
                 return Err(403, "Ancien mot de passe incorrect");
