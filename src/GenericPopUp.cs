@@ -10,12 +10,14 @@ public class GenericPopUp : MonoBehaviour
 
 
     private Action validCallback;
+    private Action cancelCallback;
 
     public void DisplayModal(string title, Action validAction, Action cancelAction, string cancelButton, string validButton)
     {
         gameObject.SetActive(true);
         titleTextObject.text = title;
         cancelButtonTextObject.text = cancelButton;
+        cancelCallback = cancelAction;
         
         // A null valid action hides the valid button's parent, leaving only cancel.
         bool showValidButton = validAction is not null;
@@ -35,12 +37,13 @@ public class GenericPopUp : MonoBehaviour
     public void CloseModal()
     {
         gameObject.SetActive(false);
+        cancelCallback?.Invoke();
     }
 
     public void ValidModal()
     {
         // Closes first so the callback may reopen the pop-up with new content.
-        CloseModal();
+        gameObject.SetActive(false);
         validCallback?.Invoke();
     }
 }

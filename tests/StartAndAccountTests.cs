@@ -71,6 +71,21 @@ public class StartAndAccountTests
         Assert.Equal("1.0.0", version);
     }
 
+    [Fact]
+    public void TheModalsCancelButtonRunsItsCancelActionAndTheValidButtonItsValidActionAlone()
+    {
+        App.FreshStart();
+        InterfaceManager manager = App.Load(false, "FirstPanel");
+        var ran = new System.Collections.Generic.List<string>();
+        foreach (TMP_Text button in new[] { manager.genericPopUp.cancelButtonTextObject, manager.genericPopUp.validButtonTextObject })
+        {
+            manager.RequestModal("Confirmer ?", () => ran.Add("valid"), () => ran.Add("cancel"));
+            button.GetComponentInParent<UnityEngine.UI.Button>().onClick.Invoke();
+            Assert.False(manager.genericPopUp.gameObject.activeSelf);
+        }
+        Assert.Equal(new[] { "cancel", "valid" }, ran);
+    }
+
     static BaseRequestInterface ResetForm<T>(InterfaceManager manager, string email) where T : BaseRequestInterface
     {
         var form = Scene.Add<T>(manager.gameObject, "ResetPassword");
