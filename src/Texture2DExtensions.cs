@@ -39,6 +39,9 @@ using UnityEngine;
                 // Right is the Left ordering reversed.
                 if (rotation == Rotation.Right)
                     rotatedPixels = rotatedPixels.Reverse();
+                // A quarter turn swaps width and height, once the pixels are read in the old size.
+                rotatedPixels = rotatedPixels.ToArray();
+                texture.Reinitialize(texture.height, texture.width);
             }
 
             texture.SetPixels32(rotatedPixels.ToArray());

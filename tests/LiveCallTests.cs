@@ -298,6 +298,20 @@ public class LiveCallTests
     }
 
     [Fact]
+    public void RotatingATextureLeftOrRightSwapsItsWidthAndHeight()
+    {
+        var rotated = new List<string>();
+        foreach (var rotation in new[] { Texture2DExtensions.Rotation.Left, Texture2DExtensions.Rotation.Right })
+        {
+            var texture = new Texture2D(2, 3);
+            texture.SetPixels32(Pixels(0, 10, 20, 30, 40, 50));
+            texture.Rotate(rotation);
+            rotated.Add(texture.width + "x" + texture.height + ": " + string.Join(" ", texture.GetPixels32().Select(p => p.r)));
+        }
+        Assert.Equal(new[] { "3x2: 40 20 0 50 30 10", "3x2: 10 30 50 0 20 40" }, rotated);
+    }
+
+    [Fact]
     public void ThePointerButtonTogglesOnAndOffAndSendsPointerEachTime()
     {
         App.FreshStart();

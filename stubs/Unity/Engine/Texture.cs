@@ -93,6 +93,17 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// Takes a new size, with blank pixels.
+        /// </summary>
+        public bool Reinitialize(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+            pixels = new Color32[width * height];
+            return true;
+        }
+
         public Color GetPixel(int x, int y)
         {
             return pixels[y * width + x];
