@@ -38,7 +38,9 @@ public class FadingObject: MonoBehaviour
             if (shouldActivate)
                 g.gameObject.SetActive(shouldActivate);
             // Objects are enabled before fading in, but disabled only once the fade-out completes,
-            // so they stay visible while fading.
+            // so they stay visible while fading. A fade still running is killed first, so its
+            // completion does not undo this one.
+            g.DOKill();
             g.DOFade(shouldActivate ? 1 : 0, overrideDuration != -1 ? overrideDuration : duration).onComplete += delegate
             {
                 if(!shouldActivate)

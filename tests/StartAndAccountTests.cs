@@ -86,6 +86,19 @@ public class StartAndAccountTests
         Assert.Equal(new[] { "cancel", "valid" }, ran);
     }
 
+    [Fact]
+    public void TheHeaderShownAgainWhileItFadesOutStaysShown()
+    {
+        App.FreshStart();
+        InterfaceManager manager = App.Load(false, "FirstPanel");
+        manager.headerGO.Activate(false);
+        Host.Frame(0.1f);
+        manager.headerGO.Activate(true);
+        Host.Frame(0.5f);
+        Host.Frame(0.5f);
+        Assert.All(manager.headerGO.graphics, g => Assert.True(g.gameObject.activeSelf && g.color.a == 1));
+    }
+
     static BaseRequestInterface ResetForm<T>(InterfaceManager manager, string email) where T : BaseRequestInterface
     {
         var form = Scene.Add<T>(manager.gameObject, "ResetPassword");

@@ -1,5 +1,5 @@
 // Stand-in for Demigiant's DOTween package: sequences of joined tweens and Graphic.DOFade, moving
-// the alpha linearly on the stand-in clock (Time.time), advanced on each Host.Tick.
+// the alpha linearly on the stand-in clock (Time.time), advanced on each Host.Tick; DOKill.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -34,7 +34,10 @@ namespace DG.Tweening
 
     public class Tweener : Tween
     {
-        readonly Graphic target;
+        // The fades not yet complete or killed, for DOKill.
+        internal static readonly List<Tweener> running = new List<Tweener>();
+
+        internal readonly Graphic target;
         readonly float startAlpha;
         readonly float endAlpha;
         readonly float startTime;
@@ -47,6 +50,7 @@ namespace DG.Tweening
             this.endAlpha = endAlpha;
             startTime = Time.time;
             this.duration = duration;
+            running.Add(this);
         }
 
         internal override void Update()
@@ -56,7 +60,10 @@ namespace DG.Tweening
             color.a = progress >= 1 ? endAlpha : startAlpha + (endAlpha - startAlpha) * progress;
             target.color = color;
             if (progress >= 1)
+            {
+                running.Remove(this);
                 Complete();
+            }
         }
     }
 
@@ -106,6 +113,20 @@ namespace DG.Tweening
         public static Tweener DOFade(this Graphic target, float endValue, float duration)
         {
             return new Tweener(target, endValue, duration);
+        }
+
+        /// <summary>
+        /// Stops the target's fades where they are, without their onComplete.
+        /// </summary>
+        public static int DOKill(this Component target)
+        {
+            List<Tweener> killed = Tweener.running.FindAll(tween => tween.target == target);
+            foreach (Tweener tween in killed)
+            {
+                Tweener.running.Remove(tween);
+                Host.Tick -= tween.Update;
+            }
+            return killed.Count;
         }
     }
 }
