@@ -73,13 +73,13 @@ public class CategoryEntry : AutoCompleteEntry
     {
         base.OnPointerExit(eventData);
 
-        Debug.Log(eventData.pointerCurrentRaycast.gameObject.name);
+        Debug.Log(eventData.pointerCurrentRaycast.gameObject?.name);
 
         // The submenu stays open when the pointer moves onto the scrollbar or its handle, matched
-        // by object name.
-        if (eventData.pointerCurrentRaycast.gameObject.name != "Handle")
+        // by object name; onto nothing, it closes.
+        if (eventData.pointerCurrentRaycast.gameObject?.name != "Handle")
         {
-            if (eventData.pointerCurrentRaycast.gameObject.name != "Scrollbar Vertical")
+            if (eventData.pointerCurrentRaycast.gameObject?.name != "Scrollbar Vertical")
                 DisableViewport();
         }
     }

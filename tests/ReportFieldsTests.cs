@@ -85,6 +85,8 @@ public class ReportFieldsTests
         Assert.True(category.viewport.activeSelf);
         Assert.Equal(new[] { "antérieure", "postérieure" }, Shown(category.listTransform));
         category.listTransform.GetComponentsInChildren<AutoCompleteEntry>()[1].OnPointerClick(Pointer());
+        category.OnPointerExit(Pointer()); // onto empty space: the raycast hits nothing
+        Assert.False(category.viewport.activeSelf);
 
         autocomplete.inputField.onSubmit.Invoke("Fièvre");
         Host.Frame();
