@@ -105,8 +105,8 @@ public class AnimalPicturesManager : MonoBehaviour
                     }
                     else
                         callback(JSONUtilities.GetJsonAsPicture(JSONUtilities.GetCleanString(photo)));
-                }, JSONUtilities.FailedGetField);
-            }, JSONUtilities.FailedGetField);
+                }, name => { JSONUtilities.FailedGetField(name); callback(null); });
+            }, name => { JSONUtilities.FailedGetField(name); callback(null); });
         }, (x) => callback(null));
     }
 

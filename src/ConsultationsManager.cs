@@ -89,6 +89,7 @@ public class ConsultationsManager : MonoBehaviour {
                 }, JSONUtilities.FailedGetField);
             }, (RequestException y) => {
                 Debug.Log(y.Message);
+                InterfaceManager.Instance.ShowError(y);
             });
 
         return;
