@@ -83,7 +83,8 @@ public abstract class BasePatchInterface : BaseRequestInterface
                 newVal = de.Value;
             }
 
-            if (newVal != de.Value)
+            // A blank field over a null value is unchanged.
+            if ((newVal ?? "") != (de.Value ?? ""))
             {
                 data.AddField(de.Key, newVal);
             }

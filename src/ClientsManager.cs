@@ -34,7 +34,7 @@ public class ClientsManager : SerializedMonoBehaviour
         {
             if (!string.IsNullOrEmpty(pair.Value.text))
             {
-                request += $"{pair.Key}={pair.Value.text}&";
+                request += $"{pair.Key}={System.Uri.EscapeDataString(pair.Value.text)}&";
             }
         }
 

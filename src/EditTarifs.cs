@@ -64,10 +64,10 @@ public class EditTarifs : SerializedMonoBehaviour
             // 25 becomes 20.83.
             f = Mathf.Round(f / 1.20f * 100f) / 100f;
             request.AddField(fieldName, f.ToString("G", CultureInfo.InvariantCulture));
-            // email and timezone are added inside the loop, once per sent price.
-            request.AddField("email", ClinicManager.Instance.GetUserField("email"));
-            request.AddField("timezone", ClinicManager.Instance.GetClinicField("timezone"));
         }
+        // email and timezone are sent once, with or without prices.
+        request.AddField("email", ClinicManager.Instance.GetUserField("email"));
+        request.AddField("timezone", ClinicManager.Instance.GetClinicField("timezone"));
         passwordConfirm.RequestConfirmation((y) =>
         {
             request.AddField("password", y);
