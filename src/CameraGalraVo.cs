@@ -39,8 +39,10 @@ public class CameraGalraVo : MonoBehaviour
     public WebCamTexture RequestNewResolution(int width, int height)
     {
         webCamTexture.Stop();
+        Destroy(webCamTexture);
         webCamTexture = new WebCamTexture(width, height, 30);
         // Restarts on the first device.
+        currentDevice = 0;
         webCamTexture.deviceName = devices[0].name;
         webCamTexture.Play();
 

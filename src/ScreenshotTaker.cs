@@ -71,8 +71,10 @@ public class ScreenshotTaker : MonoBehaviour
         Color[] pix = ((Texture2D)source.texture).GetPixels();
         s.SetPixels(pix);
         s.Apply();
-        s = rotateTexture(s, true);
-        s = FlipText(s);
+        Texture2D rotated = rotateTexture(s, true);
+        Destroy(s);
+        s = FlipText(rotated);
+        Destroy(rotated);
         // Only the local side with a callApp displays the picture and sends a screenshot order.
         // Every other case just stores it.
         if (local && callApp != null)
