@@ -13,9 +13,9 @@ public class Client : Owner
     /// Copies only civility, names, phone and id from the parsed Owner. animals stays empty when
     /// the field is absent.
     /// </summary>
-    new public static Client FromJsonbject(JSONObject owner)
+    new public static Client FromJSONObject(JSONObject owner)
     {
-        Owner o = Owner.FronJsonObject(owner);
+        Owner o = Owner.FromJSONObject(owner);
         UnityEngine.Debug.Log("o ok");
         Client client = new Client();
         client.civility = o.civility;

@@ -54,7 +54,7 @@ public class ClinicManager : MonoBehaviour
                         Debug.Log(str);
                         data.GetField(str, (JSONObject consult) =>
                         {
-                            clientsList.Add(Client.FromJsonbject(consult));
+                            clientsList.Add(Client.FromJSONObject(consult));
                         }, JSONUtilities.FailedGetField);
                         Debug.Log(str + " done");
                     }
@@ -240,7 +240,7 @@ public class ClinicManager : MonoBehaviour
             {
                 foreach(JSONObject j in data.list)
                 {
-                    vets.Add(Veterinary.FromJSONbject(j));
+                    vets.Add(Veterinary.FromJSONObject(j));
                 }
             }
         }, JSONUtilities.FailedGetField);

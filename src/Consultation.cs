@@ -47,7 +47,7 @@ public class Consultation {
         FINISHED,
     }
 
-    public static Consultation FromJSONbject(JSONObject consult, int id) {
+    public static Consultation FromJSONObject(JSONObject consult, int id) {
         Consultation consultation = new Consultation();
         consultation.id = id;
         consult.GetField("type", (JSONObject type) => {
@@ -61,7 +61,7 @@ public class Consultation {
         consult.GetField("scheduldedAt", (JSONObject date) => {
             if (System.DateTime.TryParse(JSONUtilities.GetCleanString(date), out consultation.scheduledAt)) {
                 consult.GetField("vet", (JSONObject vet) => {
-                    consultation.veterinary = Veterinary.FromJSONbject(vet);
+                    consultation.veterinary = Veterinary.FromJSONObject(vet);
                     vet.GetField("firstname", (JSONObject firstname) => {
                         consultation.vetFirstname = JSONUtilities.GetCleanString(firstname);
                     }, JSONUtilities.FailedGetField);
@@ -98,7 +98,7 @@ public class Consultation {
             consultation.status = STATUS.REQUESTED;
         }
         consult.GetField("owner", (JSONObject owner) => {
-            consultation.owner = Owner.FronJsonObject(owner);
+            consultation.owner = Owner.FromJSONObject(owner);
         }, JSONUtilities.FailedGetField);
         consult.GetField("price", (JSONObject price) => {
             // A JSON null price gives 0; any other value must parse as an invariant-culture number

@@ -80,7 +80,7 @@ public class ConsultationsManager : MonoBehaviour {
                         foreach (string consultID in data.keys) {
                             Debug.Log(consultID);
                             data.GetField(consultID, (JSONObject consult) => {
-                consults.Add(Consultation.FromJSONbject(consult, int.Parse(consultID)));
+                consults.Add(Consultation.FromJSONObject(consult, int.Parse(consultID)));
                             }, JSONUtilities.FailedGetField);
                             Debug.Log(consultID + " done");
                         }
@@ -122,7 +122,7 @@ public class ConsultationsManager : MonoBehaviour {
                         foreach (string consultID in data.keys) {
               Debug.Log(consultID);
                             data.GetField(consultID, (JSONObject consult) => {
-                  futureConsultations.Add(Consultation.FromJSONbject(consult, int.Parse(consultID)));
+                  futureConsultations.Add(Consultation.FromJSONObject(consult, int.Parse(consultID)));
                             }, JSONUtilities.FailedGetField);
                         }
                     }

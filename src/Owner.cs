@@ -16,7 +16,7 @@ public class Owner
     /// The id, civility, first name, last name and phone are all treated as required, and a missing
     /// one is logged as an error. A civility that is present but not an integer throws.
     /// </summary>
-    public static Owner FronJsonObject(JSONObject owner)
+    public static Owner FromJSONObject(JSONObject owner)
     {
         Owner o = new Owner();
         

@@ -18,7 +18,7 @@ public class Veterinary
     /// A missing id, firstname or lastname goes to FailedGetField. A missing councilNumber, photo
     /// or signature goes to FailedOptionalField and leaves that member null.
     /// </summary>
-    public static Veterinary FromJSONbject(JSONObject vet)
+    public static Veterinary FromJSONObject(JSONObject vet)
     {
         Veterinary v = new Veterinary();
         vet.GetField("id", (id) =>

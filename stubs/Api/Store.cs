@@ -144,7 +144,7 @@ public class Store
 
     JsonObject ClinicBrief(int id) => new JsonObject { ["id"] = id, ["name"] = (string)Clinics[id]["name"], ["phone"] = (string)Clinics[id]["phone"] };
 
-    /// <summary>An item of GET clients: the owner as Owner.FronJsonObject reads it, email, animals.</summary>
+    /// <summary>An item of GET clients: the owner as Owner.FromJSONObject reads it, email, animals.</summary>
     public JsonObject Client(int id)
     {
         JsonObject client = Copy(Owners[id], false, "clinic");
@@ -177,7 +177,7 @@ public class Store
         return clinic;
     }
 
-    /// <summary>A consultation as Consultation.FromJSONbject reads it, its ids expanded.</summary>
+    /// <summary>A consultation as Consultation.FromJSONObject reads it, its ids expanded.</summary>
     public JsonObject ConsultJson(JsonObject c)
     {
         JsonObject json = Copy(c, false, "report", "awaitingPayment");
