@@ -33,16 +33,16 @@ public class AssignConsultation : MonoBehaviour
         contactPhoneTemplate = contactPhoneTextObject.text;
 
         List<Veterinary> vets = ClinicManager.Instance.GetVets();
-        List<TMP_Dropdown.OptionData> toto = new List<TMP_Dropdown.OptionData>();
+        List<TMP_Dropdown.OptionData> options = new List<TMP_Dropdown.OptionData>();
 
         foreach (Veterinary vet in vets)
         {
-            string temp = vet.firstname + " " + vet.lastname;
-            veterinariesDico[temp] = vet.id;
-            toto.Add(new TMP_Dropdown.OptionData(temp));
+            string fullName = vet.firstname + " " + vet.lastname;
+            veterinariesDico[fullName] = vet.id;
+            options.Add(new TMP_Dropdown.OptionData(fullName));
         }
 
-        this.vets.options = toto;
+        this.vets.options = options;
     }
 
     public void FeedConsult(Consultation consultation)
@@ -76,11 +76,11 @@ public class AssignConsultation : MonoBehaviour
         Debug.Log(time.ToString("yyyy-MM-ddTHH:mm:sszzz", CultureInfo.CreateSpecificCulture("fr-FR")));
 
         // Throws KeyNotFoundException if the selected text is not a key built in Awake.
-        int vets = veterinariesDico[this.vets.options[this.vets.value].text];
+        int vetId = veterinariesDico[this.vets.options[this.vets.value].text];
 
         // Local time with its UTC offset. For example, 09 and 30 on a device at UTC+1 give
         // "…T09:30:00+01:00".
-        FindObjectOfType<ClinicConsultationLister>().AssignConsultation(curConsult.id, time.ToString("yyyy-MM-ddTHH:mm:sszzz", CultureInfo.CreateSpecificCulture("fr-FR")), vets);
+        FindObjectOfType<ClinicConsultationLister>().AssignConsultation(curConsult.id, time.ToString("yyyy-MM-ddTHH:mm:sszzz", CultureInfo.CreateSpecificCulture("fr-FR")), vetId);
             
         gameObject.SetActive(false);
     }

@@ -18,7 +18,7 @@ public class Autocomplete : MonoBehaviour
 
     public TextAsset textAsset;
     public string[] liste;
-    private UkkonenTrie<string> trieList;
+    private UkkonenTrie<string> trie;
 
     public TMP_InputField inputField;
 
@@ -38,12 +38,12 @@ public class Autocomplete : MonoBehaviour
 
         liste = textAsset.text.Split('\n');
 
-        trieList = new UkkonenTrie<string>();
+        trie = new UkkonenTrie<string>();
 
         foreach (var v in liste)
         {
 
-            trieList.Add(v.Trim().ToLower(), v);
+            trie.Add(v.Trim().ToLower(), v);
         }
 
         inputField.onSubmit.AddListener(Submit);
@@ -95,7 +95,7 @@ public class Autocomplete : MonoBehaviour
         // otherwise.
         if (!string.IsNullOrEmpty(text) && text.Length >= minLength)
         {
-            SetEntries(trieList.Retrieve(text.Trim().ToLower()));
+            SetEntries(trie.Retrieve(text.Trim().ToLower()));
         }
         else
         {

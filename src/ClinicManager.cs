@@ -52,9 +52,9 @@ public class ClinicManager : MonoBehaviour
                     foreach (string str in data.keys)
                     {
                         Debug.Log(str);
-                        data.GetField(str, (JSONObject consult) =>
+                        data.GetField(str, (JSONObject client) =>
                         {
-                            clientsList.Add(Client.FromJSONObject(consult));
+                            clientsList.Add(Client.FromJSONObject(client));
                         }, JSONUtilities.FailedGetField);
                         Debug.Log(str + " done");
                     }

@@ -74,11 +74,11 @@ public class Consultation {
         consult.GetField("startedAt", (JSONObject startedAt) => {
             System.DateTime.TryParse(JSONUtilities.GetCleanString(startedAt), out consultation.startedAt);
         }, JSONUtilities.FailedOptionalField);
-        consult.GetField("hungUpAt", (JSONObject startedAt) => {
-            System.DateTime.TryParse(JSONUtilities.GetCleanString(startedAt), out consultation.hungUpAt);
+        consult.GetField("hungUpAt", (JSONObject hungUpAt) => {
+            System.DateTime.TryParse(JSONUtilities.GetCleanString(hungUpAt), out consultation.hungUpAt);
         }, JSONUtilities.FailedOptionalField);
-        consult.GetField("finishedAt", (JSONObject startedAt) => {
-            System.DateTime.TryParse(JSONUtilities.GetCleanString(startedAt), out consultation.finishedAt);
+        consult.GetField("finishedAt", (JSONObject finishedAt) => {
+            System.DateTime.TryParse(JSONUtilities.GetCleanString(finishedAt), out consultation.finishedAt);
         }, JSONUtilities.FailedOptionalField);
         // Status comes from the latest timestamp that was set; a missing or unparsed date stays
         // MinValue and is skipped.

@@ -27,9 +27,9 @@ public class OpenCR : MonoBehaviour
             }
         }
         int index = 0;
-        foreach(var text in textures)
+        foreach(var texture in textures)
         {
-            var bytes = text.EncodeToPNG();
+            var bytes = texture.EncodeToPNG();
             System.IO.File.WriteAllBytes(Application.streamingAssetsPath + "/" + index++ + ".png", bytes);
         }
 

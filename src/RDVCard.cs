@@ -38,10 +38,10 @@ public class RDVCard : MonoBehaviour
             consultationData.id, 
             (report) => 
             {
-                string ownerPath = Application.persistentDataPath;
-                ownerPath += "/Compte-rendu " + consultationData.reference + ".pdf";
-                File.WriteAllBytes(ownerPath, report.Data);
-                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(ownerPath) { UseShellExecute = true });
+                string filePath = Application.persistentDataPath;
+                filePath += "/Compte-rendu " + consultationData.reference + ".pdf";
+                File.WriteAllBytes(filePath, report.Data);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(filePath) { UseShellExecute = true });
             }, 
             InterfaceManager.Instance.ShowError);
     }
@@ -52,12 +52,12 @@ public class RDVCard : MonoBehaviour
     {
         GalraVoRequests.GetOrdonnance(
             consultationData.id,
-            (report) =>
+            (ordonnance) =>
             {
-                string ownerPath = Application.persistentDataPath;
-                ownerPath += "/Ordonnance " + consultationData.reference + ".pdf";
-                File.WriteAllBytes(ownerPath, report.Data);
-                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(ownerPath) { UseShellExecute = true });
+                string filePath = Application.persistentDataPath;
+                filePath += "/Ordonnance " + consultationData.reference + ".pdf";
+                File.WriteAllBytes(filePath, ordonnance.Data);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(filePath) { UseShellExecute = true });
             },
             InterfaceManager.Instance.ShowError);
     }

@@ -19,7 +19,7 @@ public class ScreenshotTaker : MonoBehaviour
     /// <summary>
     /// Mirrors horizontally: pixel (x, y) moves to (width - 1 - x, y).
     /// </summary>
-    Texture2D FlipText(Texture2D original)
+    Texture2D FlipTexture(Texture2D original)
     {
         Texture2D result = new Texture2D(original.width, original.height);
         for (int x = 0; x < result.width; x++)
@@ -73,7 +73,7 @@ public class ScreenshotTaker : MonoBehaviour
         s.Apply();
         Texture2D rotated = rotateTexture(s, true);
         Destroy(s);
-        s = FlipText(rotated);
+        s = FlipTexture(rotated);
         Destroy(rotated);
         // Only the local side with a callApp displays the picture and sends a screenshot order.
         // Every other case just stores it.

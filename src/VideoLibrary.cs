@@ -18,7 +18,7 @@ public class VideoLibrary : MonoBehaviour
     public VideoDataLibrary libraryData;
     public Button buttonSelectorChien, buttonSelectorChat;
 
-    private VideoThumbnail currentPicture;
+    private VideoThumbnail currentThumbnail;
     public CallApp callApp;
     public bool local = false;
 
@@ -38,17 +38,17 @@ public class VideoLibrary : MonoBehaviour
         gameObject.SetActive(!gameObject.activeSelf);
     }
 
-    private void SelectVideo(VideoThumbnail picture)
+    private void SelectVideo(VideoThumbnail thumbnail)
     {
-        if (currentPicture != null)
-            currentPicture.ShowSelect(false);
-        currentPicture = picture;
-        currentPicture.ShowSelect(true);
+        if (currentThumbnail != null)
+            currentThumbnail.ShowSelect(false);
+        currentThumbnail = thumbnail;
+        currentThumbnail.ShowSelect(true);
         button.interactable = true;
     }
 
     /// <summary>
-    /// Requires a selected thumbnail. currentPicture stays null until SelectVideo runs, which is
+    /// Requires a selected thumbnail. currentThumbnail stays null until SelectVideo runs, which is
     /// also what enables the button.
     /// </summary>
     public void PlayCurrent()
@@ -58,14 +58,14 @@ public class VideoLibrary : MonoBehaviour
         // repeated plays.
         videoPlayer.loopPointReached -= HideVideo;
         videoPlayer.loopPointReached += HideVideo;
-        videoPlayer.url = "http://videos.vetconsult.example/" + (currentPicture.data.isChien ? "chien/" : "chat/") + currentPicture.data.clipPath;
+        videoPlayer.url = "http://videos.vetconsult.example/" + (currentThumbnail.data.isChien ? "chien/" : "chat/") + currentThumbnail.data.clipPath;
         videoPlayer.Play();
         if(local)
         {
             gameObject.SetActive(false);
             // Sends the library index, so the receiving side must hold the same VideoDataLibrary
             // in the same order.
-            callApp.SendVideoOrder(libraryData.library.IndexOf(currentPicture.data));
+            callApp.SendVideoOrder(libraryData.library.IndexOf(currentThumbnail.data));
         }
     }
 
