@@ -129,8 +129,7 @@ public class Autocomplete : MonoBehaviour
             {
                 // "name:a,b" becomes a category with sub-items. A line without a colon becomes a
                 // plain entry.
-                string[] s = ent.Split(':');
-                AddEntry(s);
+                AddEntry(ent.Split(':'));
                 no++;
             }
         }

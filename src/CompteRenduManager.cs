@@ -141,8 +141,7 @@ public class CompteRenduManager : MonoBehaviour {
             shots[i] = new ExamShot();
             // The cast assumes the picture's texture is a readable Texture2D; the PNG bytes are
             // sent as base64.
-            string imageB64 = System.Convert.ToBase64String((selectedPictures[i].rawImage.texture as Texture2D).EncodeToPNG());
-            shots[i].data = imageB64;
+            shots[i].data = System.Convert.ToBase64String((selectedPictures[i].rawImage.texture as Texture2D).EncodeToPNG());
             shots[i].annotation = selectedPictures[i].annotation;
             // The invariant culture keeps a dot as the decimal separator whatever the machine's
             // locale.

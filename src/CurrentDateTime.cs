@@ -20,10 +20,9 @@ public class CurrentDateTime : MonoBehaviour
     }
 
     void SetText() {
-        DateTime dateTime = DateTime.Now;
         // French names are used whatever the machine's locale; the title casing capitalises day
         // and month names.
-        text.text = System.Globalization.CultureInfo.CurrentCulture.TextInfo.ToTitleCase(dateTime.ToString("dddd d MMMM yyyy - HH:mm:ss", CultureInfo.CreateSpecificCulture("fr-FR")));
+        text.text = System.Globalization.CultureInfo.CurrentCulture.TextInfo.ToTitleCase(DateTime.Now.ToString("dddd d MMMM yyyy - HH:mm:ss", CultureInfo.CreateSpecificCulture("fr-FR")));
     }
 
     // Update is called once per frame

@@ -297,8 +297,6 @@ public class GalraVoRequests
     /// <param name="callbackFailure"></param>
     public static void DeleteVet(int vetId, Action callbackSuccess, Action<RequestException> callbackFailure)
     {
-        var JSONData = JSONObject.Create();
-        
         // The delete needs only the id in the path. Nothing from the response reaches the caller.
         RequestsManager.DeleteRequest($"vets/{vetId}", true, x =>
         {

@@ -159,8 +159,7 @@ public class OwnerRequests
         // The path climbs one level above the API base, so the version file is read from beside
         // the API rather than through it. The text is returned as is, unparsed.
         RequestsManager.GetRequest("../version.txt", false, x => {
-            var version = x.Text;
-            callbackSuccess?.Invoke(version);
+            callbackSuccess?.Invoke(x.Text);
         }, y => {
             callbackFailure?.Invoke(y);
         }, false);

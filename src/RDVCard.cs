@@ -143,14 +143,11 @@ public class RDVCard : MonoBehaviour
         if (priceTextObject != null)
         {
             // Shows the price net of refunds: 60 TTC with a 15 refund displays 45.
-            var priceText = $"{consult.GetTTCPrice() - consult.refundAmount}€.";
-            priceTextObject.text = priceText;
+            priceTextObject.text = $"{consult.GetTTCPrice() - consult.refundAmount}€.";
         }
         if (ownerTextObject != null)
         {
-            var ownerText = consult.owner.GetFormattedName(true);
-
-            ownerTextObject.text = ownerText;
+            ownerTextObject.text = consult.owner.GetFormattedName(true);
         }
         if (ownerPhoneTextObject != null)
         {

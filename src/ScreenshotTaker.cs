@@ -68,8 +68,7 @@ public class ScreenshotTaker : MonoBehaviour
     {
         // Copies the source pixels; GetPixels needs the source texture to be readable.
         Texture2D s = new Texture2D(source.texture.width, source.texture.height, ((Texture2D)source.texture).format, false, false);
-        Color[] pix = ((Texture2D)source.texture).GetPixels();
-        s.SetPixels(pix);
+        s.SetPixels(((Texture2D)source.texture).GetPixels());
         s.Apply();
         Texture2D rotated = rotateTexture(s, true);
         Destroy(s);
