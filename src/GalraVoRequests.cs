@@ -437,8 +437,8 @@ public class GalraVoRequests
         var JSONData = JSONObject.Create();
         JSONData.AddField("data", data);
 
-        // According to the summary above, this one call sends the report and prescription, marks
-        // the consultation finished and detaches the vet. Calling it twice for the same id repeats
+        // This one call sends the report and prescription, marks the consultation finished and
+        // detaches the vet. Calling it twice for the same id repeats
         // that request.
         RequestsManager.PatchRequest($"live/finish/{consultId}", JSONData.ToString(), true, x =>
         {
@@ -463,8 +463,8 @@ public class GalraVoRequests
         // fields.
         JSONObject JSONData = JSONObject.Create();
 
-        // According to the summary above, connecting changes the consultation state on the server,
-        // so this call changes state rather than only reading it.
+        // Connecting changes the consultation state on the server, so this call changes state
+        // rather than only reading it.
         RequestsManager.PatchRequest($"live/connect/{consultId}", JSONData.ToString(), true, x =>
         {
             var json = new JSONObject(x.Text);
